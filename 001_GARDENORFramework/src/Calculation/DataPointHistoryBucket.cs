@@ -1,0 +1,161 @@
+using System.Xml.Serialization;
+using GARDENOR.Math.DataTypes;
+
+namespace GARDENOR.Framework.Calculation
+{
+    /// <summary>
+    /// History chart bucket with the same axis and display settings as CurveHistoryBucket, but with
+    /// no single-Curve limit on its outputs.
+    /// </summary>
+    public class DataPointHistoryBucket : ValueHistoryBucket, IChartBucket
+    {
+        #region Property Name Strings
+        internal const string PrimaryXAxisPropertyName = "PrimaryXAxis";
+        /// <summary>
+        /// Primary and secondary axes start visible. The tertiary pair starts hidden through
+        /// ChartAxis(false).
+        /// </summary>
+        ChartAxis _PrimaryXAxis = new ChartAxis();
+        internal const string PrimaryYAxisPropertyName = "PrimaryYAxis";
+        ChartAxis _PrimaryYAxis = new ChartAxis();
+        internal const string SecondaryXAxisPropertyName = "SecondaryXAxis";
+        ChartAxis _SecondaryXAxis = new ChartAxis();
+        internal const string SecondaryYAxisPropertyName = "SecondaryYAxis";
+        ChartAxis _SecondaryYAxis = new ChartAxis();
+        internal const string TertiaryXAxisPropertyName = "TertiaryXAxis";
+        ChartAxis _TertiaryXAxis = new ChartAxis(false);
+        internal const string TertiaryYAxisPropertyName = "TertiaryYAxis";
+        ChartAxis _TertiaryYAxis = new ChartAxis(false);
+
+        internal const string ShowLegendPropertyName = "ShowLegend";
+        bool _ShowLegend = false;
+
+        internal const string ShowWatermarkPropertyName = "ShowWatermark";
+        bool _ShowWatermark = false;
+
+        internal const string ShowDataPointMarkersPropertyName = "ShowDataPointMarkers";
+        bool _ShowDataPointMarkers = false;
+
+        #endregion
+
+        #region Public Properties
+
+        public ChartAxis PrimaryXAxis
+        {
+            get
+            {
+                return _PrimaryXAxis;
+            }
+            set
+            {
+                // The property name constant given to SetValue must match the property for
+                // bindings to update.
+                SetValue(ref _PrimaryXAxis, value, PrimaryXAxisPropertyName);
+            }
+        }
+
+        public ChartAxis PrimaryYAxis
+        {
+            get
+            {
+                return _PrimaryYAxis;
+            }
+            set
+            {
+                // The name passed here has to stay in step with the property's name for
+                // notifications to reach bindings.
+                SetValue(ref _PrimaryYAxis, value, PrimaryYAxisPropertyName);
+            }
+        }
+
+        public ChartAxis SecondaryXAxis
+        {
+            get
+            {
+                return _SecondaryXAxis;
+            }
+            set
+            {
+                SetValue(ref _SecondaryXAxis, value, SecondaryXAxisPropertyName);
+            }
+        }
+
+        public ChartAxis SecondaryYAxis
+        {
+            get
+            {
+                return _SecondaryYAxis;
+            }
+            set
+            {
+                SetValue(ref _SecondaryYAxis, value, SecondaryYAxisPropertyName);
+            }
+        }
+
+        public ChartAxis TertiaryXAxis
+        {
+            get
+            {
+                return _TertiaryXAxis;
+            }
+            set
+            {
+                // The tertiary axes start hidden; assigning a new axis raises the change under
+                // this name.
+                SetValue(ref _TertiaryXAxis, value, TertiaryXAxisPropertyName);
+            }
+        }
+
+        public ChartAxis TertiaryYAxis
+        {
+            get
+            {
+                return _TertiaryYAxis;
+            }
+            set
+            {
+                SetValue(ref _TertiaryYAxis, value, TertiaryYAxisPropertyName);
+            }
+        }
+
+        public bool ShowLegend
+        {
+            get
+            {
+                return _ShowLegend;
+            }
+            set
+            {
+                // The legend, watermark and markers all default to off.
+                SetValue(ref _ShowLegend, value, ShowLegendPropertyName);
+            }
+        }
+
+        public bool ShowWatermark
+        {
+            get
+            {
+                return _ShowWatermark;
+            }
+            set
+            {
+                SetValue(ref _ShowWatermark, value, ShowWatermarkPropertyName);
+            }
+        }
+
+        public bool ShowDataPointMarkers
+        {
+            get
+            {
+                return _ShowDataPointMarkers;
+            }
+            set
+            {
+                SetValue(ref _ShowDataPointMarkers, value, ShowDataPointMarkersPropertyName);
+            }
+        }
+
+        #endregion
+    }
+
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Xml.Serialization;
+
+namespace GARDENOR.Framework.Calculation
+{
+    /// <summary>
+    /// No members of its own; the XmlType name identifies it in saved XML.
+    /// </summary>
+    [Serializable]
+    [XmlType(TypeName = "LineSegmentAnnotation")]
+    public class LineSegmentAnnotation : Annotation
+    {
+    }
+}

@@ -1,0 +1,57 @@
+namespace GARDENOR.Math.Pipelined.Elements.Waveform
+{
+    using GARDENOR.Math.DataTypes;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    /// <summary>
+    /// Time from timeMax until the current first drops below 1/e (about 36.788%) of peakCurrent,
+    /// interpolated between the two samples around that point.
+    /// </summary>
+    public sealed class DecayHBM : Element
+    {
+        internal double Operation(Waveform input, double peakCurrent, double timeMax)
+        {
+            int thresholdPosition = 0;
+            int position = 0;
+            double decayTime = 0;
+            double decayFinalTime;
+            double target = peakCurrent * .36788;
+            bool flag = false;
+            List<Tuple<double, double>> StartPoints = new List<Tuple<double, double>>();
+            foreach (Tuple<double, double> datapoint in input.DataPoints)
+            {
+                // Only the first sample below the target is recorded, including one at index 0.
+                if (target > datapoint.Item2 && !flag)
+                {
+                    flag = true;
+                    thresholdPosition = position;
+                    StartPoints.Add(new Tuple<double, double>(datapoint.Item1, datapoint.Item2));
+                }
+                position += 1;
+            }
+
+            flag = false;
+
+            // If the first sample is already below the target, the index here is −1; if no sample
+            // ever drops below it, the index is 0 and the list holds only one point.
+            StartPoints.Add(input.DataPoints.ElementAt(thresholdPosition - 1));
+
+            // Linear interpolation between the sample before the drop and the sample after it,
+            // e.g. (10, 50) and (11, 30) with target 36.788 give x = 10.66.
+            decayFinalTime = ((target - StartPoints[1].Item2) / (StartPoints[0].Item2 - StartPoints[1].Item2) * (StartPoints[0].Item1 - StartPoints[1].Item1) + StartPoints[1].Item1);
+            decayTime = decayFinalTime - timeMax;
+
+            return (decayTime);
+        }
+
+        public override bool VisibleOnDesigner
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace GARDENOR.Math.Pipelined.Elements.Waveform
+{
+    /// <summary>
+    /// Keeps only the samples at or after the boundary time.
+    /// </summary>
+    public sealed class TrimStart : Element
+    {
+        internal DataTypes.Waveform Operation(DataTypes.Waveform input, double boundary)
+        {
+            return TrimStartStatic(input, boundary);
+        }
+
+        internal static DataTypes.Waveform TrimStartStatic(DataTypes.Waveform input, double boundary)
+        {
+            List<Tuple<double, double>> dataPoints = new List<Tuple<double, double>>();
+            foreach (Tuple<double, double> dataPoint in input.DataPoints)
+            {
+                // The boundary is inclusive, so a sample exactly at it stays.
+                if (dataPoint.Item1 >= boundary)
+                {
+                    dataPoints.Add(new Tuple<double, double>(dataPoint.Item1, dataPoint.Item2));
+                }
+            }
+
+            return new DataTypes.Waveform(dataPoints, input.Item2AxisType);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using ESDWaveformVerifier;
+using GARDENOR.Math.DataTypes;
+using GARDENOR.Math.Pipelined;
+
+
+namespace GARDENOR.WaveAppraise.Calculation.CDMJS002
+{
+    /// <summary>
+    /// Reports the measured full width at half max as computed by the standard.
+    /// </summary>
+    public class CDMJS002FullWidthHalfMaxValue : Element
+    {
+
+        #region Operations
+        internal double Operation(ICDMStandard cdmJS002Standard)
+        {
+            return cdmJS002Standard.FullWidthHalfMaxValue;
+        }
+        #endregion // Operations
+    }
+}

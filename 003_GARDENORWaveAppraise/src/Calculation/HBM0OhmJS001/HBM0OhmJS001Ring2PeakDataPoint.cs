@@ -1,0 +1,18 @@
+namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
+{
+    using GARDENOR.Math.Pipelined;
+    using ESDWaveformVerifier;
+    using GARDENOR.Math.DataTypes;
+
+    public class HBM0OhmJS001Ring2PeakDataPoint : Element
+    {
+        /// <summary>
+        /// Copies X and Y into a new GARDENOR DataPoint, so the output type stays in the pipeline's
+        /// own math types.
+        /// </summary>
+        internal DataPoint Operation(IHBM0OhmStandard hbm0OhmJS001Standard)
+        {
+            return new DataPoint(hbm0OhmJS001Standard.Ring2PeakDataPoint.X, hbm0OhmJS001Standard.Ring2PeakDataPoint.Y);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
+{
+    using GARDENOR.Math.Pipelined;
+    using ESDWaveformVerifier;
+
+    /// <summary>
+    /// Pipeline step that reads the rise-time upper limit from the verifier result.
+    /// </summary>
+    public class HBM0OhmJS001RiseTimeAllowedMaximum : Element
+    {
+        internal double Operation(IHBM0OhmStandard hbm0OhmJS001Standard)
+        {
+            return hbm0OhmJS001Standard.RiseTimeAllowedMaximum;
+        }
+    }
+}
