@@ -12,6 +12,9 @@ namespace GARDENOR.Math.DataTypes
         Voltage,
         Current,
         Resistance,
-        Time
+        Time,
+        LinearAxis,
+        FrameRelative,
+        Impedance
     }
 }

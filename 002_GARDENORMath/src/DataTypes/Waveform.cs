@@ -24,6 +24,11 @@ namespace GARDENOR.Math.DataTypes
         {
         }
 
+        public Waveform(IEnumerable<Tuple<double, double>> dataPoints)
+            : this(dataPoints, AxisType.Undefined)
+        {
+        }
+
         public Waveform(IEnumerable<Tuple<double, double>> dataPoints, AxisType item2AxisType)
         {
             dataPointsStore.AddRange(dataPoints);

@@ -29,7 +29,7 @@ namespace GARDENOR.Math.Extensions
         /// Positive angles turn counterclockwise with y up, e.g. (1,0) by 90 degrees about (0,0)
         /// gives (0,1) up to rounding.
         /// </summary>
-        public static Tuple<double, double> RotatePointAroundPoint(Tuple<double, double> pointToRotate, Tuple<double, double> centerPoint, double angleInDegrees)
+        public static Tuple<double, double> RotatePointAroundPoint(this Tuple<double, double> pointToRotate, Tuple<double, double> centerPoint, double angleInDegrees)
         {
             var angleInRadians = DegreesToRadians(angleInDegrees);
             var cosTheta = System.Math.Cos(angleInRadians);

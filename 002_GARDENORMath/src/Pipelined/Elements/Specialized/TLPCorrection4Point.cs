@@ -5,8 +5,8 @@ using GARDENOR.Math.DataTypes;
 namespace GARDENOR.Math.Pipelined.Elements.Specialized
 {
     /// <summary>
-    /// Variant that corrects only current from the open calibration; voltage passes through
-    /// unchanged.
+    /// Variant that corrects only current from the open calibration; voltage is only scaled by its
+    /// calibration factor.
     /// </summary>
     public sealed class TLPCorrection4Point : Element
     {
@@ -32,9 +32,6 @@ namespace GARDENOR.Math.Pipelined.Elements.Specialized
             return CalculateTLPCorrection4Point(uncorrectedTLPDataPoint, openCircuitTLPDataPointToUse, voltageCalibrationFactor, currentCalibrationFactor);
         }
 
-        /// <summary>
-        /// voltageCalibrationFactor is accepted but never applied here.
-        /// </summary>
         private static DataTypes.DataPoint CalculateTLPCorrection4Point(
             DataTypes.DataPoint uncorrectedTLPDataPoint,
             DataTypes.DataPoint openCircuitCorrectionTLPDataPoint,
@@ -48,8 +45,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Specialized
 
             // A zero open voltage leaves current raw and unscaled by the calibration factor.
             var correctedCurrent = openVoltage != 0 ? currentCalibrationFactor * (uncorrectedCurrent - uncorrectedVoltage * (openCurrent / openVoltage)) : uncorrectedCurrent;
-            // Voltage is returned exactly as measured.
-            return new DataTypes.DataPoint(uncorrectedVoltage, correctedCurrent);
+            return new DataTypes.DataPoint(voltageCalibrationFactor * uncorrectedVoltage, correctedCurrent);
         }
     }
 }

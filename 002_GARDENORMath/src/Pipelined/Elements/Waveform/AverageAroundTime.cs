@@ -36,9 +36,8 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
                     }
 
                     List<int> range = new List<int>();
-                    // The window is asymmetric: with timePos 10 and pointsToAverage 2 it covers
-                    // 8..11, which leaves out 12.
-                    for (int i = timePos - pointsToAverage; i < timePos + pointsToAverage; i++)
+                    // The window is symmetric: with timePos 10 and pointsToAverage 2 it covers 8..12.
+                    for (int i = timePos - pointsToAverage; i <= timePos + pointsToAverage; i++)
                     {
                         range.Add(i);
                     }

@@ -10,7 +10,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
     /// </summary>
     public sealed class CalculateExponentialFit : Element
     {
-        internal DataPoint Operation(DataTypes.Waveform input)
+        internal DataTypes.DataPoint Operation(DataTypes.Waveform input)
         {
             var n = Convert.ToDouble(input.DataPoints.Count());
             // Values of zero or below give -Infinity or NaN from Log, and that carries into the
@@ -35,7 +35,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             var A = System.Math.Exp(a / E);
             var tou = E * -1 / B;
 
-            return new DataPoint(A, tou);
+            return new DataTypes.DataPoint(A, tou);
         }
 
         public override bool VisibleOnDesigner 

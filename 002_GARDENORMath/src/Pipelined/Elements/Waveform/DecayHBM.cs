@@ -22,8 +22,8 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             List<Tuple<double, double>> StartPoints = new List<Tuple<double, double>>();
             foreach (Tuple<double, double> datapoint in input.DataPoints)
             {
-                // Only the first sample below the target is recorded, including one at index 0.
-                if (target > datapoint.Item2 && !flag)
+                // Only the first sample after timeMax that is below the target is recorded.
+                if (datapoint.Item1 > timeMax && target > datapoint.Item2 && !flag)
                 {
                     flag = true;
                     thresholdPosition = position;
@@ -34,8 +34,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
 
             flag = false;
 
-            // If the first sample is already below the target, the index here is −1; if no sample
-            // ever drops below it, the index is 0 and the list holds only one point.
+            // If no sample after timeMax drops below the target, the index here is −1.
             StartPoints.Add(input.DataPoints.ElementAt(thresholdPosition - 1));
 
             // Linear interpolation between the sample before the drop and the sample after it,

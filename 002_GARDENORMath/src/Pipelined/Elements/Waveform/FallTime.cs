@@ -35,17 +35,18 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
 
             for (int i = 0; i < input_points.Length; i++)
             {
-                // Only samples before the peak count; the times are the last crossing points, and
-                // either one stays 0 if it is never reached.
+                // Only samples before the peak count; the times are the last crossing points (the
+                // end time is the sample just after the last one above the end value), and either
+                // one stays 0 if it is never reached.
                 if (i < minIndex)
                 {
                     if (input_points[i].Item2 > startValue)
                     {
                         startTime = input_points[i].Item1;
                     }
-                    if (input_points[i].Item2 < endValue)
+                    if (input_points[i].Item2 > endValue)
                     {
-                        endTime = input_points[i].Item1;
+                        endTime = input_points[i + 1].Item1;
                     }
                 }
             }
