@@ -1,4 +1,3 @@
-using GARDENOR.Framework.Util;
 using Prism.Commands;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

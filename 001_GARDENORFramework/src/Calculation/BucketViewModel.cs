@@ -464,7 +464,7 @@ namespace GARDENOR.Framework.Calculation
             // Each series takes two columns, so column/2 is the number of series written so far.
             // Data is still written to the sheet past the limit, but no further chart series are
             // added.
-            if (ExcelExtensions.IsWorkbookMicrosoftOfficeInterop(workbook) && column/2 < maxNumberOfSeriesToExportToExcel)
+            if (ExcelExtensions.IsWorkbookMicrosoftOfficeInterop(workbook) && column/2 <= maxNumberOfSeriesToExportToExcel)
             {
                 // Excel ranges are 1-based and row 1 holds the header, so data runs from row 2 to
                 // row index+1. Example: 3 points in columns 0/1 give A2:A4 and B2:B4.

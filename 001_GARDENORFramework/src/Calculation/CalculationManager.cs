@@ -5,7 +5,6 @@ using GARDENOR.Math.Pipelined.Elements.Output;
 using System.Linq;
 using log4net;
 using System.Reflection;
-using GARDENOR.Math.Pipelined.Serialization;
 using System.Collections;
 using System.Collections.ObjectModel;
 using GARDENOR.Framework.Extensions;

@@ -1,4 +1,3 @@
-using GARDENOR.Framework.Serialization;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;

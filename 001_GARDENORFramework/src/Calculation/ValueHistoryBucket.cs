@@ -1,4 +1,3 @@
-using GARDENOR.Framework.Serialization;
 using log4net;
 using System;
 using System.Collections.Generic;

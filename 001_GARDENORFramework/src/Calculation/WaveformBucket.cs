@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using GARDENOR.Framework.Serialization;
 using log4net;
 
 namespace GARDENOR.Framework.Calculation

@@ -1,4 +1,3 @@
-using GARDENOR.Framework.Serialization;
 using GARDENOR.Math.DataTypes;
 using log4net;
 using System.ComponentModel;

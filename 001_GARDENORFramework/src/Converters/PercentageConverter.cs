@@ -21,7 +21,7 @@ namespace GARDENOR.Framework.Converters
             if (decimals >= 0)
             {
                 // Round in percentage form, so no floating point artifacts remain after the multiplication.
-                percent = Math.Round(percent, decimals);
+                percent = System.Math.Round(percent, decimals);
             }               
 
             // Concatenation uses the current culture, so the decimal separator can be a comma on

@@ -159,6 +159,13 @@ namespace GARDENOR.Framework.Extensions
             }
             return returnString;
         }
+
+        // Parses an integer using the InvariantCulture; text that is not an integer throws
+        // FormatException.
+        public static int IntegerParseInvariantCulture(this string value)
+        {
+            return int.Parse(value, CultureInfo.InvariantCulture);
+        }
         #endregion Culture Invariant String Conversions
 
         #region SplitLines

@@ -70,7 +70,7 @@ namespace GARDENOR.Framework.Extensions
         /// Returns only direct children whose name is listed, keyed by name; names with no match
         /// are absent from the result rather than mapped to null.
         /// </summary>
-        public static IDictionary<string, XmlNode> GetChildNodesWithMatchingNames(XmlNode xmlNode, List<string> nodeNames)
+        public static IDictionary<string, XmlNode> GetChildNodesWithMatchingNames(this XmlNode xmlNode, List<string> nodeNames)
         {
             // These checks run only in Debug builds; in Release a null list fails at the first
             // Contains call instead.

@@ -129,6 +129,17 @@ namespace GARDENOR.Framework.Units
             }
         }
 
+        /// <summary>
+        /// The form with the sign option: alwaysShowSign puts "+" before positive values.
+        /// decimalsAfterUnit is taken for the callers that pass it; the decimals come from
+        /// strNumericFormat.
+        /// </summary>
+        public static string GenerateDisplayValue(double value, SIUnitType siUnitType = SIUnitType.None, bool autoSIUnitDisplayPower = true, int siUnitDisplayPower = 0, int decimalsAfterUnit = 0, SIUnitDisplayMode unitDisplayMode = SIUnitDisplayMode.Abbreviated, string strNumericFormat = null, bool alwaysShowSign = false)
+        {
+            var displayValue = GenerateDisplayValue(value, siUnitType, autoSIUnitDisplayPower, siUnitDisplayPower, 0, unitDisplayMode, strNumericFormat);
+            return alwaysShowSign && value > 0 ? "+" + displayValue : displayValue;
+        }
+
         public static string GenerateDisplayValue(double value, SIUnitType siUnit = SIUnitType.None, bool autoScaleDisplayPower = true, int displayPower = 0, int nativePower = 0, SIUnitDisplayMode siUnitDisplayMode = SIUnitDisplayMode.Abbreviated, string stringFormat = null)
         {
             if (stringFormat == null)
@@ -139,7 +150,7 @@ namespace GARDENOR.Framework.Units
 
             // The value is held in native units, so it is converted to base units first: 5 with
             // nativePower -3 becomes 0.005.
-            double newValue = value * Math.Pow(10, nativePower);
+            double newValue = value * System.Math.Pow(10, nativePower);
 
             //if the value goes above or below the ability of the significand to display it, 
             // bump up the exponent such that it will display 
@@ -151,20 +162,20 @@ namespace GARDENOR.Framework.Units
                 // so that a value the format would round to 1000 is shown as 1 of the next prefix
                 // instead: 999.99995 becomes "1 k". For example, 0.0047 A gives 4.7 with power -3,
                 // shown as "4.7 mA".
-                if (Math.Abs(newValue) >= 999.9999)
+                if (System.Math.Abs(newValue) >= 999.9999)
                 {
                     // The infinity check ends the loop for infinite input, which stays infinite
                     // however often it is divided. NaN fails every comparison and is left as it
                     // is.
-                    while (Math.Abs(newValue) >= 999.9999 && !double.IsInfinity(newValue))
+                    while (System.Math.Abs(newValue) >= 999.9999 && !double.IsInfinity(newValue))
                     {
                         newValue /= 1000.0;
                         newPow += 3;
                     }
                 }
-                else if (Math.Abs(newValue) < .9999999 && Math.Abs(newValue) > 0.0D)
+                else if (System.Math.Abs(newValue) < .9999999 && System.Math.Abs(newValue) > 0.0D)
                 {
-                    while(Math.Abs(newValue) < .9999999 && !double.IsInfinity(newValue))
+                    while(System.Math.Abs(newValue) < .9999999 && !double.IsInfinity(newValue))
                     {
                         newValue *= 1000.0;
                         newPow -= 3;
@@ -178,15 +189,17 @@ namespace GARDENOR.Framework.Units
             {
                 // With a fixed display power the base value is divided by 10^displayPower, so
                 // 0.005 with displayPower -3 shows as 5.
-                displayVal = newValue * Math.Pow(10, displayPower * -1);
+                displayVal = newValue * System.Math.Pow(10, displayPower * -1);
                 iDisplayPower = displayPower;
             }
 
             switch (siUnitDisplayMode)
             {
                 case SIUnitDisplayMode.Full:
-                    // The plural "s" is left off only when newValue is exactly 1.0.
-                    return displayVal.ToString(stringFormat) + " " + GetSIPrefix(iDisplayPower) + GetNamedSIUnit(siUnit) + (newValue != 1.0 ? "s":"");
+                    // The plural "s" is left off when the shown number is exactly 1.0, and for
+                    // unit names that have no plural.
+                    var unitName = GetNamedSIUnit(siUnit);
+                    return displayVal.ToString(stringFormat) + " " + GetSIPrefix(iDisplayPower) + unitName + (displayVal != 1.0 && unitName != "hertz" && unitName != "percent" ? "s":"");
                 case SIUnitDisplayMode.Abbreviated:
                     // Without a unit the power is written as an exponent rather than a prefix, and
                     // the significand uses the default ToString instead of stringFormat. So 12345
@@ -234,15 +247,15 @@ namespace GARDENOR.Framework.Units
                     return false;
                 }
 
-                double displayValue = displayParts.Item1 * Math.Pow(10d, displayParts.Item2);
+                double displayValue = displayParts.Item1 * System.Math.Pow(10d, displayParts.Item2);
                 // Text with neither prefix nor unit is taken to be in display units and is scaled
                 // by 10^(displayPower - nativePower). For example, "5" with displayPower -3 and
                 // nativePower 0 gives 0.005. Otherwise the text names its own scale and only the
                 // native power applies: "5 mV" with nativePower -3 gives 5.
                 if (displayParts.Item2 == 0 && displayParts.Item3 == SIUnitType.None)
-                    displayValue *= Math.Pow(10, (nativePower - displayPower) * -1);
+                    displayValue *= System.Math.Pow(10, (nativePower - displayPower) * -1);
                 else
-                    displayValue *= Math.Pow(10d, nativePower * -1);
+                    displayValue *= System.Math.Pow(10d, nativePower * -1);
 
                 value = displayValue;
                 return true;
@@ -398,10 +411,31 @@ namespace GARDENOR.Framework.Units
                 return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.Length - 7).Trim(), 
                     SIUnitType.Samples);
             }
+            if (prefixAndUnitString.ToLower().EndsWith("watt") || prefixAndUnitString.ToLower().EndsWith("watts"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.ToLower().LastIndexOf("watt")).Trim(),
+                    SIUnitType.Power);
+            }
+            if (prefixAndUnitString.ToLower().EndsWith("farad") || prefixAndUnitString.ToLower().EndsWith("farads"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.ToLower().LastIndexOf("farad")).Trim(),
+                    SIUnitType.Capacitance);
+            }
+            if (prefixAndUnitString.ToLower().EndsWith("henry") || prefixAndUnitString.ToLower().EndsWith("henrys"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.ToLower().LastIndexOf("henry")).Trim(),
+                    SIUnitType.Inductance);
+            }
+            if (prefixAndUnitString.ToLower().EndsWith("hertz") || prefixAndUnitString.ToLower().EndsWith("hz"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.ToLower().LastIndexOf("h")).Trim(),
+                    SIUnitType.Frequency);
+            }
 
 
             // The one-letter checks lower-case the text, so "V" and "v" both mean volts. A lone
-            // "m" with nothing before it is meters, while "mm" is milli plus meters.
+            // "m" with nothing before it is meters, while "mm" is milli plus meters. "F", "H" and
+            // "S" are matched case-sensitively, since "f" and "h" are prefixes and "s" is seconds.
             if (prefixAndUnitString.ToLower().EndsWith("v"))
             {
                 return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.Length - 1).Trim(), 
@@ -421,6 +455,26 @@ namespace GARDENOR.Framework.Units
             {
                 return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.Length - 1).Trim(), 
                     SIUnitType.Length);
+            }
+            if (prefixAndUnitString.ToLower().EndsWith("w"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.Length - 1).Trim(), 
+                    SIUnitType.Power);
+            }
+            if (prefixAndUnitString.EndsWith("F"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.Length - 1).Trim(), 
+                    SIUnitType.Capacitance);
+            }
+            if (prefixAndUnitString.EndsWith("H"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.Length - 1).Trim(), 
+                    SIUnitType.Inductance);
+            }
+            if (prefixAndUnitString.EndsWith("S"))
+            {
+                return new Tuple<string, SIUnitType>(prefixAndUnitString.Substring(0, prefixAndUnitString.Length - 1).Trim(), 
+                    SIUnitType.Samples);
             }
             if (prefixAndUnitString.ToLower().EndsWith("s"))
             {
@@ -519,7 +573,14 @@ namespace GARDENOR.Framework.Units
                     return "second";
                 case SIUnitType.Samples:
                     return "sample";
+                case SIUnitType.Frequency:
+                    return "hertz";
+                case SIUnitType.Percent:
+                case SIUnitType.MetricFraction:
+                    return "percent";
                 case SIUnitType.None :
+                case SIUnitType.Dimensionless:
+                case SIUnitType.Ratio:
                     return "";
             }
 
@@ -548,10 +609,15 @@ namespace GARDENOR.Framework.Units
                 case SIUnitType.Time:
                     return "s";
                 case SIUnitType.Percent:
+                case SIUnitType.MetricFraction:
                     return "%";
                 case SIUnitType.Samples:
                     return "S";
+                case SIUnitType.Frequency:
+                    return "Hz";
                 case SIUnitType.None:
+                case SIUnitType.Dimensionless:
+                case SIUnitType.Ratio:
                     return "";
             }
 

@@ -45,7 +45,7 @@ namespace GARDENOR.Framework.Calculation.View
         {
             // Replacing by name means re-adding a series overwrites its old extents. The abs
             // values are stored as magnitudes, so a negative abs bound of -3 becomes 3.
-            this.seriesAxisExtentsDict[seriesName] = new Tuple<double, double, double, double>(rawSignedAxisMinimum, Math.Abs(rawAbsAxisMinimum), rawSignedAxisMaximum, Math.Abs(rawAbsAxisMaximum));
+            this.seriesAxisExtentsDict[seriesName] = new Tuple<double, double, double, double>(rawSignedAxisMinimum, System.Math.Abs(rawAbsAxisMinimum), rawSignedAxisMaximum, System.Math.Abs(rawAbsAxisMaximum));
 
             double newSignedMinimum = double.NaN;
             // Each of the four extents is rebuilt over every stored series, skipping NaN entries.
@@ -112,6 +112,24 @@ namespace GARDENOR.Framework.Calculation.View
             this.RawAbsAxisMinimum = newAbsMinimum;
             this.RawSignedAxisMaximum = newSignedMaximum;
             this.RawAbsAxisMaximum = newAbsMaximum;
+        }
+
+        /// <summary>
+        /// Finds the four extents of one coordinate of a series and stores them. NaN and infinite
+        /// values are skipped, and zeros are left out of the abs minimum, since a log axis takes
+        /// its Log10. An extent with no value left stays NaN.
+        /// </summary>
+        protected void AddSeriesValuesToExtentCalculations(IEnumerable<double> values, string seriesName)
+        {
+            var finiteValues = values.Where(v => !double.IsNaN(v) && !double.IsInfinity(v)).ToList();
+            var nonZeroMagnitudes = finiteValues.Where(v => v != 0).Select(v => System.Math.Abs(v)).ToList();
+
+            AddSeriesExtentsToCalculations(
+                finiteValues.Count > 0 ? finiteValues.Min() : double.NaN,
+                nonZeroMagnitudes.Count > 0 ? nonZeroMagnitudes.Min() : double.NaN,
+                finiteValues.Count > 0 ? finiteValues.Max() : double.NaN,
+                finiteValues.Count > 0 ? finiteValues.Max(v => System.Math.Abs(v)) : double.NaN,
+                seriesName);
         }
 
         public void RemoveSeriesesFromCalculations(IEnumerable<string> seriesNames)
@@ -201,7 +219,7 @@ namespace GARDENOR.Framework.Calculation.View
                 paddedMaximum = calculatedSignedMax + paddedValue;
                 if (double.IsNaN(chartAxis.RequiredMaximumValue) == false)
                 {
-                    paddedMaximum = Math.Max(paddedMaximum, chartAxis.RequiredMaximumValue);
+                    paddedMaximum = System.Math.Max(paddedMaximum, chartAxis.RequiredMaximumValue);
                 }
             }
 
@@ -211,7 +229,7 @@ namespace GARDENOR.Framework.Calculation.View
                 paddedMinimum = calculatedSignedMin - paddedValue;
                 if (double.IsNaN(chartAxis.RequiredMinimumValue) == false)
                 {
-                    paddedMinimum = Math.Min(paddedMinimum, chartAxis.RequiredMinimumValue);
+                    paddedMinimum = System.Math.Min(paddedMinimum, chartAxis.RequiredMinimumValue);
                 }
             }
 

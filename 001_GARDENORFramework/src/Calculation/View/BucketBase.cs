@@ -127,12 +127,12 @@ namespace GARDENOR.Framework.Calculation.View
 				
                     result = SINumber.GenerateDisplayValue(
                         value: asDouble,
-                        siType: outputParameters.UnitType,
-                        useFirstPlaceHolder: true,
-                        firstPlaceHolder: 0,
-                        secondPlaceHolder: 0,
+                        siUnit: outputParameters.UnitType,
+                        autoScaleDisplayPower: true,
+                        displayPower: 0,
+                        nativePower: 0,
                         siUnitDisplayMode: SIUnitDisplayMode.Abbreviated,
-                        numberFormat: outputParameters.NumberFormat);
+                        stringFormat: outputParameters.NumberFormat);
                 }
 
                 #endregion

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using GARDENOR.Framework.Calculation.ViewModel;
 
 namespace GARDENOR.Framework.Calculation.View
 {

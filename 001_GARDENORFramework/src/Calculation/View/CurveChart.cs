@@ -1,4 +1,3 @@
-using GARDENOR.Framework.Calculation.ViewModel;
 using GARDENOR.Math.DataTypes;
 using Infragistics.Controls.Charts;
 using log4net;
@@ -89,7 +88,7 @@ namespace GARDENOR.Framework.Calculation.View
                 }
                 else
                 {
-                    List<DataPointWithAbsOption> dataPointCollection = null;
+                    List<DataPointWithAbsOption> dataPointCollection = new List<DataPointWithAbsOption>();
 
                     if (dataContext.BucketParameters.BucketParametersType == BucketParametersType.Curve)
                     {
@@ -125,8 +124,8 @@ namespace GARDENOR.Framework.Calculation.View
                         throw new InvalidOperationException();
                     }
 
-                    // This runs even when dataPointCollection is null, which happens when an
-                    // output has no latest data.
+                    // An output with no latest data gives an empty series, which the extents
+                    // ignore.
                     axisExtentsManager.AddSeriesToExtentCalculations(dataPointCollection, output.XAxisRank, output.YAxisRank, outputName);
 
                     ScatterLineSeries scatterLineSeriesForOutput;

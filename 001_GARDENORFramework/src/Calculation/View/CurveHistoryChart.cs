@@ -13,7 +13,6 @@ using GARDENOR.Math.DataTypes;
 using Infragistics.Controls.Charts;
 using log4net;
 using System.Text.RegularExpressions;
-using GARDENOR.Framework.Applications;
 using GARDENOR.Framework.Units;
 using GARDENOR.Math;
 
@@ -238,7 +237,7 @@ namespace GARDENOR.Framework.Calculation.View
                     outputSeries.XAxis = axisExtentsManager.GetCorrespondingXAxis(outputParameters.XAxisRank);
                     outputSeries.YAxis = axisExtentsManager.GetCorrespondingYAxis(outputParameters.YAxisRank);
 
-                    List<DataPointWithAbsOption> newSeriesValues = null;
+                    List<DataPointWithAbsOption> newSeriesValues = new List<DataPointWithAbsOption>();
                     if (curveOrWaveForm is GARDENOR.Math.DataTypes.Curve)
                     {
                         // On a logarithmic Y axis, curve Y values are plotted as absolute values,

@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Infragistics.Controls.Charts;
-using GARDENOR.Math.CurveFitting;
 using System.Windows.Input;
 using Prism.Commands;
 using Prism.Mvvm;
-using GARDENOR.Math.DataProcessing;
 using GARDENOR.Math.DataTypes;
-using GARDENOR.Math.Interpolation;
-using GARDENOR.Math.Units;
 using GARDENOR.Math;
-using GARDENOR.Framework.Platform.Configuration;
 
 namespace GARDENOR.Framework.Calculation.View
 {

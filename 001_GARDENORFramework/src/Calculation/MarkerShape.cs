@@ -1,0 +1,9 @@
+namespace GARDENOR.Framework.Calculation
+{
+    public enum MarkerShape
+    {
+        Circle,
+        LineThroughMarker,
+        LineToMarker
+    }
+}

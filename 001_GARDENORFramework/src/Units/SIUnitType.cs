@@ -1,0 +1,39 @@
+namespace GARDENOR.Framework.Units
+{
+    /// <summary>
+    /// The unit a number is measured in. Ampere and Amps are other names for Current, Second for
+    /// Time and NoSIUnit for None.
+    /// </summary>
+    public enum SIUnitType
+    {
+        None,
+        Voltage,
+        Current,
+        Power,
+        Resistance,
+        Capacitance,
+        Inductance,
+        Length,
+        Time,
+        Samples,
+        Percent,
+        Frequency,
+        /// <summary>
+        /// A plain number with no unit.
+        /// </summary>
+        Dimensionless,
+        /// <summary>
+        /// A quotient of two like quantities, shown without a unit.
+        /// </summary>
+        Ratio,
+        /// <summary>
+        /// A fraction already expressed in hundredths, shown as a percentage.
+        /// </summary>
+        MetricFraction,
+
+        NoSIUnit = None,
+        Ampere = Current,
+        Amps = Current,
+        Second = Time
+    }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Dynamic;
+using System.Linq;
+using GARDENOR.Framework.Calculation;
+using GARDENOR.Math.Pipelined.Elements.Arithmetic;
+using GARDENOR.Math.Pipelined.Elements.Output;
+using WaveAppraise.Tests.Math;
+using Xunit;
+
+namespace WaveAppraise.Tests.Framework
+{
+    public class CalculationManagerTests
+    {
+        [Fact]
+        public void RunsInDependencyOrderAndCachesOnlyTheLatestEventsOutputs()
+        {
+            // Added in reverse dependency order, so only the manager's sort makes them run.
+            // "Orphan" reads an input that nobody supplies.
+            var manager = new CalculationManager();
+            manager.AddElement(new OutputElement<double>().Bind("Orphan Output", "Orphan"));
+            manager.AddElement(new Add().Bind("Orphan", "A", "Missing"));
+            manager.AddElement(new OutputElement<double>().Bind("Abs Output", "Abs"));
+            manager.AddElement(new AbsoluteValue().Bind("Abs", "Sum"));
+            manager.AddElement(new Add().Bind("Sum", "A", "B"));
+
+            var cache = new ExpandoObject();
+            for (var eventNumber = 0; eventNumber < 3; eventNumber++)
+            {
+                var raw = (IDictionary<string, object>)new ExpandoObject();
+                raw["A"] = -1.0 - eventNumber;
+                raw["B"] = -1.0;
+                manager.ExecutePipelineUsingRawDataThenCache((ExpandoObject)raw, cache, eventNumber, 7);
+
+                Assert.Equal(eventNumber, raw["EventNumber"]);
+                Assert.Equal(-2.0 - eventNumber, (double)raw["Sum"]);
+            }
+
+            var cached = (IDictionary<string, object>)cache;
+            Assert.Equal(new[] { "Abs Output[2]", "EventNumber", "ResultCollectionID" }, cached.Keys.OrderBy(k => k));
+            Assert.Equal(4.0, (double)cached["Abs Output[2]"]);
+            Assert.Equal(2, cached["EventNumber"]);
+            Assert.Equal(7, cached["ResultCollectionID"]);
+        }
+    }
+}
