@@ -7,6 +7,7 @@ namespace GARDENOR.WaveAppraise.Calculation
   using GARDENOR.Math.Pipelined.Elements.Arithmetic;
   using GARDENOR.Math.Pipelined.Elements.DataPoint;
   using GARDENOR.Math.Pipelined.Elements.Waveform;
+  using ScaleVertically = GARDENOR.Math.Pipelined.Elements.Waveform.ScaleVertically;
   using GARDENOR.WaveAppraise.Model;
   using GARDENOR.WaveAppraise.Settings;
   using log4net;

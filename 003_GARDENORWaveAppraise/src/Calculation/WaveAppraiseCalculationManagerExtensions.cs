@@ -1,13 +1,10 @@
 using GARDENOR.Framework.Calculation;
-using GARDENOR.Framework.DataAccess;
 using GARDENOR.Framework.Units;
 using GARDENOR.Math.Pipelined.Elements.Output;
 using GARDENOR.WaveAppraise.Settings;
 using System;
 
 using log4net;
-
-using GARDENOR.WaveAppraise.Utils;
 
 namespace GARDENOR.WaveAppraise.Calculation
 {
@@ -103,7 +100,7 @@ namespace GARDENOR.WaveAppraise.Calculation
         /// <typeparam name="T">The type to convert the element output to.</typeparam>
         /// <param name="element">The element to generate a an output for.</param>
         /// <returns>An output element with the given binding converted to the given type.</returns>
-        internal static OutputElement<T> CreateOutputElement<T>(GARDENOR.Math.Pipelined.Element element)
+        internal static OutputElement<T> CreateOutputElement<T>(this GARDENOR.Math.Pipelined.Element element)
         {
             // Reuses the element's own output binding, so the element must already have its
             // binding set before this is called.

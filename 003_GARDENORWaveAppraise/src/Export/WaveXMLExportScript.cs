@@ -31,7 +31,7 @@ namespace GARDENOR.WaveAppraise.Export
 			XElement xdataRoot = tuple.Item1;
 			WaveformIndexer waveformIndexer = tuple.Item2;
 
-			ZipFile zip = new ZipFile(fullPathName);
+			ZipFile zip = new ZipFile();
 			List<MemoryStream> memoryStreamsToClose = new List<MemoryStream>();
 			try
 			{
@@ -67,7 +67,7 @@ namespace GARDENOR.WaveAppraise.Export
 
 				// The entries read from the memory streams only when Save runs, so the streams may
 				// be disposed only after this call.
-				zip.Save();
+				zip.Save(fullPathName);
 			}
 			catch (Exception ex)
 			{
@@ -319,7 +319,7 @@ namespace GARDENOR.WaveAppraise.Export
 					(bool)pipelineOutputCache["Ips Pass Output"]),
 				new StandardMeasurement(
 					"Rise Time (Tr)",
-					pipelineOutputCache["Rise Time Output"],
+					pipelineOutputCache["Rise Time Value Output"],
 					pipelineOutputCache["Rise Time Min Output"],
 					pipelineOutputCache["Rise Time Max Output"],
 					(bool)pipelineOutputCache["Rise Time Pass Output"])
@@ -333,27 +333,27 @@ namespace GARDENOR.WaveAppraise.Export
 				new StandardMeasurement(
 					"Max Current (Ip)",
 					pipelineOutputCache["Current Through DUT Signed Max Value Output"],
-					pipelineOutputCache["CDM JS-002 Peak Current Min Signed Output"],
-					pipelineOutputCache["CDM JS-002 Peak Current Max Signed Output"],
-					(bool)pipelineOutputCache["CDM JS-002 Peak Current Pass Output"]),
+					pipelineOutputCache["Peak Current Min Signed Output"],
+					pipelineOutputCache["Peak Current Max Signed Output"],
+					(bool)pipelineOutputCache["Peak Current Pass Output"]),
 				new StandardMeasurement(
 					"Rise Time (Tr)",
-					pipelineOutputCache["Rise Time Output"],
+					pipelineOutputCache["Rise Time Value Output"],
 					0,
-					pipelineOutputCache["CDM JS-002 Rise Time Max Output"],
-					(bool)pipelineOutputCache["CDM JS-002 Rise Time Pass Output"]),
+					pipelineOutputCache["Rise Time Max Output"],
+					(bool)pipelineOutputCache["Rise Time Pass Output"]),
 				new StandardMeasurement(
 					"Full Width at Half Max (FWHM)",
 					pipelineOutputCache["Full Width Half Max Time Output"],
-					pipelineOutputCache["CDM JS-002 Full Width Half Max Min Output"],
-					pipelineOutputCache["CDM JS-002 Full Width Half Max Max Output"],
-					(bool)pipelineOutputCache["CDM JS-002 Full Width Half Max Pass Output"]),
+					pipelineOutputCache["Full Width Half Max Min Output"],
+					pipelineOutputCache["Full Width Half Max Max Output"],
+					(bool)pipelineOutputCache["Full Width Half Max Pass Output"]),
 				new StandardMeasurement(
 					"Undershoot (Ip2)",
 					pipelineOutputCache["Undershoot Max Zero Signed Value Output"],
 					0,
-					pipelineOutputCache["CDM JS-002 Undershoot Max Signed Value Output"],
-					(bool)pipelineOutputCache["CDM JS-002 Undershoot Pass Output"])
+					pipelineOutputCache["Undershoot Max Signed Value Output"],
+					(bool)pipelineOutputCache["Undershoot Pass Output"])
 			};
 		}
 

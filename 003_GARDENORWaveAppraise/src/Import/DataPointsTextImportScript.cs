@@ -1,7 +1,5 @@
-using GARDENOR.Framework.Core.Logging;
 using GARDENOR.Framework.Extensions;
 using GARDENOR.Math.DataTypes;
-using GARDENOR.Math.Functions;
 using GARDENOR.WaveAppraise.Model;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using GARDENOR.Framework.Core.Logging;
 using GARDENOR.WaveAppraise.Model;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using GARDENOR.WaveAppraise.Model;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
-using GARDENOR.Framework.Core.Logging;
 
 namespace GARDENOR.WaveAppraise.Import
 {

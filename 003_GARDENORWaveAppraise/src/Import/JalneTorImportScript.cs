@@ -1,7 +1,5 @@
-using GARDENOR.Framework.Core.Logging;
 using GARDENOR.Framework.Extensions;
 using GARDENOR.Math.DataTypes;
-using GARDENOR.Math.Functions;
 using GARDENOR.WaveAppraise.Model;
 using System;
 using System.Collections.Generic;
@@ -81,7 +79,7 @@ namespace GARDENOR.WaveAppraise.Import
 					// makes FormatMatches return false.
 					if (newDataPoints.Any())
 					{
-						var rawWaveform = new Waveform(newDataPoints, AxisType.Seconds);
+						var rawWaveform = new Waveform(newDataPoints, AxisType.Voltage);
 						// Probe, DUT, pulse count, attenuation and type are fixed because the file
 						// itself holds no such information.
 						ImportedWaveform waveform = new ImportedWaveform(rawWaveform, ImportScriptDataProvider.URI, null)

@@ -1,5 +1,3 @@
-using GARDENOR.Framework.Core.Logging;
-using GARDENOR.Framework.Core.Settings.Serialized;
 using GARDENOR.Framework.Extensions;
 using GARDENOR.Framework.Units;
 using System;

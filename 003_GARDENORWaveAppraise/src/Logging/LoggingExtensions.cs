@@ -1,3 +1,6 @@
+// log4net reads its configuration from the program's .config file when the first logger is made.
+[assembly: log4net.Config.XmlConfigurator]
+
 namespace GARDENOR.WaveAppraise.Logging
 {
     using System;
@@ -38,6 +41,7 @@ namespace GARDENOR.WaveAppraise.Logging
             var timestampsToLogs = new Dictionary<DateTime, List<string>>();
 
             // Get all files in the path
+            Directory.CreateDirectory(logPath);
             foreach (var fileName in Directory.GetFiles(logPath))
             {
                 // Only interested in the timestamped log files (so other stray log files that may exist in this folder aren't impacted).

@@ -14,7 +14,7 @@ namespace GARDENOR.WaveAppraise.Model
     {
         private static readonly ILog Logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        public static ImportedWaveform AverageImportedWaveforms(IEnumerable<ImportedWaveform> individualWaveforms)
+        public static ImportedWaveform AverageImportedWaveforms(this IEnumerable<ImportedWaveform> individualWaveforms)
         {
             // Proceeds only if at least one waveform imported without an exception. A null entry
             // still reaches the loop below and the most-common lookups, which read its properties

@@ -553,11 +553,18 @@ namespace GARDENOR.WaveAppraise.Calculation.CDMJS002
             elements.Add(trimEnd);
 
             var integrate2 = new Integral();
-            integrate2.Output.Binding = CapacitanceKey;
+            integrate2.Output.Binding = "Initial Spike Charge";
             integrate2.FindInput("input").Binding = trimEnd.Output.Binding;
             elements.Add(integrate2);
 
-            elements.Add(WaveAppraiseCalculationManagerExtensions.CreateOutputElement<double>(integrate2));
+            // C = Q / V: the charge of the initial spike over the test voltage.
+            var capacitance = new Math.Pipelined.Elements.Arithmetic.Divide();
+            capacitance.Output.Binding = CapacitanceKey;
+            capacitance.FindInput("dividend").Binding = integrate2.Output.Binding;
+            capacitance.FindInput("divisor").Binding = "Signed Voltage";
+            elements.Add(capacitance);
+
+            elements.Add(WaveAppraiseCalculationManagerExtensions.CreateOutputElement<double>(capacitance));
 
             return elements;
         }

@@ -10,6 +10,7 @@ using GARDENOR.Math.Pipelined.Elements.DataPoint;
 using GARDENOR.WaveAppraise.Model;
 using GARDENOR.WaveAppraise.Settings;
 using log4net;
+using LineSegment = GARDENOR.Math.DataTypes.LineSegment;
 
 namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 {
@@ -674,13 +675,13 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
             ring2DifferenceAbsoluteElement.FindInput("value").Binding = ring2DifferenceElement.Output.Binding;
             elementList.Add(ring2DifferenceAbsoluteElement);
 
-            // The absolute fitted polynomial is evaluated at "Zero Value", so the left end of the
-            // fitted line and of both ring lines sits at abscissa zero. The right end sits at the
+            // The absolute fitted polynomial is evaluated at the peak (Ips) time, so the left end of the
+            // fitted line and of both ring lines sits there. The right end sits at the
             // derivation-offset time from edo. All three line segments share these two abscissas,
             // so they stay parallel on the chart.
             var ipsLSFitValueElement = new EvaluateFifthDegreePolynomial();
             ipsLSFitValueElement.Output.Binding = "Ips Time Least Squares Fit Value";
-            ipsLSFitValueElement.FindInput("value").Binding = "Zero Value";
+            ipsLSFitValueElement.FindInput("value").Binding = "Current Through DUT Absolute Max Time";
             // AbsoluteIpsPolynomialKey is the binding given to ipsPolynomialAbsoluteElement, so
             // this names the same polynomial the ring elements read through that element.
             ipsLSFitValueElement.FindInput("fifthDegreePolynomial").Binding = AbsoluteIpsPolynomialKey;
@@ -688,7 +689,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var ipsDataPointAbsoluteElement = new CreateDataPoint();
             ipsDataPointAbsoluteElement.Output.Binding = "Ips Least Squares Fit DataPoint Absolute";
-            ipsDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Zero Value";
+            ipsDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Current Through DUT Absolute Max Time";
             ipsDataPointAbsoluteElement.FindInput("ordinateValue").Binding = ipsLSFitValueElement.Output.Binding;
             elementList.Add(ipsDataPointAbsoluteElement);
 
@@ -748,7 +749,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var positiveRingIpsTimeDataPointAbsoluteElement = new CreateDataPoint();
             positiveRingIpsTimeDataPointAbsoluteElement.Output.Binding = "Ips Time Positive Ring DataPoint Absolute";
-            positiveRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Zero Value";
+            positiveRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Current Through DUT Absolute Max Time";
             positiveRingIpsTimeDataPointAbsoluteElement.FindInput("ordinateValue").Binding = positiveRingIpsTimeElement.Output.Binding;
             elementList.Add(positiveRingIpsTimeDataPointAbsoluteElement);
 
@@ -797,7 +798,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var negativeRingIpsTimeDataPointAbsoluteElement = new CreateDataPoint();
             negativeRingIpsTimeDataPointAbsoluteElement.Output.Binding = "Ips Time Negative Ring DataPoint Absolute";
-            negativeRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Zero Value";
+            negativeRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Current Through DUT Absolute Max Time";
             negativeRingIpsTimeDataPointAbsoluteElement.FindInput("ordinateValue").Binding = negativeRingIpsTimeElement.Output.Binding;
             elementList.Add(negativeRingIpsTimeDataPointAbsoluteElement);
 

@@ -1,11 +1,7 @@
 using ESDWaveformVerifier;
 using GARDENOR.Math.DataTypes;
 using GARDENOR.Math.Pipelined;
-using GARDENOR.Math.Pipelined.Contracts;
-using GARDENOR.Math.Pipelined.Elements.Calculations;
-using GARDENOR.Math.Pipelined.Elements.Filtering;
 using System.Runtime.CompilerServices;
-using static GARDENOR.Math.Pipelined.Elements.Calculations.Subtraction;
 
 namespace GARDENOR.WaveAppraise.Calculation.HBM500OhmJS001
 {

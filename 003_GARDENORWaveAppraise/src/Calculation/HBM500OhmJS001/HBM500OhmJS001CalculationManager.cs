@@ -1,13 +1,11 @@
 using ESDWaveformVerifier.DataTypes;
 using GARDENOR.Framework.Calculation;
-using GARDENOR.Framework.DataAccess;
+using GARDENOR.Framework.Units;
 using GARDENOR.Math.DataTypes;
 using GARDENOR.Math.Pipelined.Elements.Output;
 using GARDENOR.WaveAppraise.Model;
 using GARDENOR.WaveAppraise.Settings;
-using GARDENOR.WaveAppraise.Utils;
 using log4net;
-using Prism.Events;
 using System;
 using System.Collections.Generic;
 using System.Linq;
