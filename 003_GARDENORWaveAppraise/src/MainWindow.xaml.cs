@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using GARDENOR.WaveAppraise.View;
 using GARDENOR.WaveAppraise.ViewModel;
-using GARDENOR.Framework.Settings;
 
 namespace GARDENOR.WaveAppraise
 {

@@ -43,6 +43,13 @@ namespace GARDENOR.WaveAppraise.View
                 // Clicking the grouped list deselects the settings item so only the clicked
                 // sub-section stays highlighted.
                 SettingsSectionListBoxItem.IsSelected = false;
+
+                // The list only shows the selection, since the settings section is not among its
+                // items, so the clicked sub-section is handed to the view model here.
+                if (DataContext is MainVM && GroupedSubSectionsListBox.SelectedItem is SectionBaseVM)
+                {
+                    (DataContext as MainVM).SelectedSection = GroupedSubSectionsListBox.SelectedItem as SectionBaseVM;
+                }
             }
         }
     }

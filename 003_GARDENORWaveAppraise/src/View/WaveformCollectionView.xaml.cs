@@ -1,5 +1,3 @@
-using GARDENOR.Framework.Configurations;
-using GARDENOR.Framework.Waveforms;
 using GARDENOR.WaveAppraise.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

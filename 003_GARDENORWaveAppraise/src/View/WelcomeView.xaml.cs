@@ -3,7 +3,6 @@ using System.Windows.Controls;
 
 using System.Windows;
 using log4net;
-using GARDENOR.Framework.Util;
 using System.Windows.Navigation;
 using System.Diagnostics;
 

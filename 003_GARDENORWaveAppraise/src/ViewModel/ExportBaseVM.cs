@@ -12,7 +12,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
     {
         private static readonly ILog Logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        public ExportBaseVM(Export exportSettings, SectionHeaderVM parent, string category) : base(parent, category)
+        public ExportBaseVM(Settings.Export exportSettings, SectionHeaderVM parent, string category) : base(parent, category)
         {
             ExportSettings = exportSettings;
         }
@@ -30,7 +30,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
         /// </summary>
         protected ExportHeaderVM ExportHeaderVM => Parent as ExportHeaderVM;
 
-        protected Export ExportSettings { get; private set; }
+        protected Settings.Export ExportSettings { get; private set; }
 
         #endregion
     }

@@ -14,13 +14,12 @@ using GARDENOR.Framework.Converters;
 using GARDENOR.Framework.Extensions;
 using GARDENOR.WaveAppraise.Settings;
 using Prism.Commands;
-using WaveAppraiseManager.Utilities;
 
 namespace GARDENOR.WaveAppraise.ViewModel
 {
     public class ExportToImageVM : ExportBaseVM
     {
-        public ExportToImageVM(Export exportSettings, SectionHeaderVM parent, string category) : base(exportSettings, parent, category)
+        public ExportToImageVM(Settings.Export exportSettings, SectionHeaderVM parent, string category) : base(exportSettings, parent, category)
         {
         }
 
@@ -111,7 +110,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
                         // in the finally block.
                         List<MemoryStream> streams = new List<MemoryStream>();
 
-                        InProgressDialogVM inVM = new InProgressDialogVM("Exporting To PDF...", "Exporting waveforms to PDF, please wait.  (The screen will temporarily switch to each waveform during this process)", new List<Action<DialogResult, DialogVM>>());
+                        InProgressDialogVM inVM = new InProgressDialogVM("Exporting To Image...", "Exporting waveforms to images, please wait.  (The screen will temporarily switch to each waveform during this process)", new List<Action<DialogResult, DialogVM>>());
                         ShowDialogVM(inVM);
 
                         try
@@ -201,7 +200,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 
                             // Closes the progress dialog on success and on failure alike, so the
                             // UI never stays blocked.
-                            inVM.ExecuteDialogResultVMCommand.Execute(new DialogResultVM(Framework.DialogResult.Ok));
+                            inVM.ExecuteDialogResultVMCommand.Execute(new DialogResultVM(DialogResult.Ok));
                         }
                     }
                 });

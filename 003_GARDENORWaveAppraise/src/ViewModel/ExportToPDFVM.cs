@@ -4,10 +4,11 @@ using GARDENOR.Framework.Converters;
 using GARDENOR.Framework.Extensions;
 using GARDENOR.Framework.Units;
 using GARDENOR.WaveAppraise.Model;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using Prism.Commands;
 using System;
 using System.Collections.Generic;
@@ -16,7 +17,7 @@ using System.Linq;
 using System.Windows.Media.Imaging;
 using System.IO;
 using log4net;
-using PDF = MigraDoc.DocumentObjectModel;
+using PDF = MigraDocCore.DocumentObjectModel;
 
 namespace GARDENOR.WaveAppraise.ViewModel
 {
@@ -127,9 +128,12 @@ namespace GARDENOR.WaveAppraise.ViewModel
 			}
 			set
 			{
-				// The assigned value is not read: any assignment selects A4, and A4 is left only
-				// by selecting Letter. Only the other flag is notified here.
-				PageFormat = PageFormat.A4;
+				// Only a true value selects A4; A4 is left by selecting Letter. Only the other flag
+				// is notified here.
+				if (value)
+				{
+					PageFormat = PageFormat.A4;
+				}
 				RaisePropertyChanged(nameof(PageFormatAsLetter));
 			}
 		}
@@ -142,7 +146,10 @@ namespace GARDENOR.WaveAppraise.ViewModel
 			}
 			set
 			{
-				PageFormat = PageFormat.Letter;
+				if (value)
+				{
+					PageFormat = PageFormat.Letter;
+				}
 				RaisePropertyChanged(nameof(PageFormatAsA4));
 			}
 		}
@@ -682,7 +689,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 
 			var imageByteArray = BitmapSourceToBytes(bitmapSource);
 
-			var image = section.AddImage(MigraDocFilenameFromByteArray(imageByteArray));
+			var image = section.AddImage(MigraDocImageSourceFromByteArray(imageByteArray));
 			image.Width = CalculatePageContentWidth(section.PageSetup);
 		}
 
@@ -749,16 +756,21 @@ namespace GARDENOR.WaveAppraise.ViewModel
 		}
 
 		/// <summary>
-		/// Creates a bae64 encoded string from the given <paramref name="imageByteArray"/> that can
-		/// be used as a filename in a MigraDoc Image.
+		/// Creates an image source from the given <paramref name="imageByteArray"/> that can be
+		/// used in a MigraDoc Image.
 		/// </summary>
-		/// <param name="imageByteArray">The image bytes to encode.</param>
-		/// <returns>The filename to use in a MigraDoc Image.</returns>
-		static string MigraDocFilenameFromByteArray(byte[] imageByteArray)
+		/// <param name="imageByteArray">The image bytes.</param>
+		/// <returns>The image source to use in a MigraDoc Image.</returns>
+		static ImageSource.IImageSource MigraDocImageSourceFromByteArray(byte[] imageByteArray)
 		{
-			// The 'base64:' prefix makes MigraDoc read the image from this string instead of
-			// opening a file, so nothing is written to disk.
-			return "base64:" + Convert.ToBase64String(imageByteArray);
+			if (ImageSource.ImageSourceImpl == null)
+			{
+				ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+			}
+
+			// The PDF keeps one image per name, so every image gets a name of its own. The image
+			// is read from memory, so nothing is written to disk.
+			return ImageSource.FromBinary(Guid.NewGuid().ToString("N") + ".bmp", () => imageByteArray);
 		}
 
 		/// <summary>
@@ -768,8 +780,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 		/// <returns>A byte array of the image.</returns>
 		static byte[] BitmapSourceToBytes(BitmapSource bitmapSource)
 		{
-			// BMP is uncompressed, so the encoded bytes and the base64 string grow with the pixel
-			// count.
+			// BMP is uncompressed, so the encoded bytes grow with the pixel count.
 			BitmapEncoder encoder = new BmpBitmapEncoder();
 
 			//create frame from the writable bitmap and add to encoder
@@ -1109,12 +1120,12 @@ namespace GARDENOR.WaveAppraise.ViewModel
 			var row1 = table.AddRow();
 
 			var waveappraiseCell = row1.Cells[0];
-			var waveAppraiseIconImage = waveappraiseCell.AddImage(MigraDocFilenameFromByteArray(waveAppraiseIconByteArray));
+			var waveAppraiseIconImage = waveappraiseCell.AddImage(MigraDocImageSourceFromByteArray(waveAppraiseIconByteArray));
 			waveAppraiseIconImage.Width = PDF.Unit.FromInch(1.5);
 
 			var waveAppraiseTitleCell = row1.Cells[1];
 			topRightParagraphs.Add(waveAppraiseTitleCell.AddParagraph("Superior ESD Testing Solutions"));
-			var waveappraiseLogoImage = waveAppraiseTitleCell.AddImage(MigraDocFilenameFromByteArray(waveAppraiseTextLogoByteArray));
+			var waveappraiseLogoImage = waveAppraiseTitleCell.AddImage(MigraDocImageSourceFromByteArray(waveAppraiseTextLogoByteArray));
 			waveappraiseLogoImage.Width = PDF.Unit.FromInch(5);
 			topRightParagraphs.Add(waveAppraiseTitleCell.AddParagraph("Report generated " + DateTime.Now.ToString("MMMM dd, yyyy")));
 

@@ -24,7 +24,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
         /// <param name="hbmDisplaySettings"> HBMDisplay instance that manages HBM display, specifically about enabling renderers. </param>
         /// <param name="parent"> The parent, within which this component resides. </param>
         /// <param name="category">The category in which this component is under. </param>
-        public HBMWaveformCollectionVM(ImportedWaveformCollection importedWaveformCollection, Standard hbmStandardSettings, HBMDisplay hbmDisplaySettings, SectionHeaderVM parent, string category)
+        public HBMWaveformCollectionVM(ImportedWaveformCollection importedWaveformCollection, Settings.Standard hbmStandardSettings, HBMDisplay hbmDisplaySettings, SectionHeaderVM parent, string category)
             : base(importedWaveformCollection, hbmStandardSettings, hbmDisplaySettings, parent, category)
         {
         }

@@ -148,7 +148,18 @@ namespace GARDENOR.WaveAppraise.ViewModel
                             // The trial license is fetched or generated for the current customer
                             // with the argument 10, and activation then uses its serial number.
                             LicenseSpotLicense trialSLLicense = licenseManager.GetOrGeneratePremiumTrialLicense(licenseManager.CustomerID, 10);
-                            licenseManager.Activate(trialSLLicense.SerialNumber);
+                            if (trialSLLicense != null)
+                            {
+                                licenseManager.Activate(trialSLLicense.SerialNumber);
+                            }
+                            else
+                            {
+                                // The license service gave no trial license, so there is nothing
+                                // to activate; the user is told and the reason is logged.
+                                string reason = "A Premium Trial license could not be obtained.  Contact GARDENOR for a Premium Trial.";
+                                Logger.Error(reason);
+                                MessageBox.Show(reason, "Cannot Begin Trial", MessageBoxButton.OK);
+                            }
                         }
                         else
                         {

@@ -2,7 +2,6 @@ namespace GARDENOR.WaveAppraise.ViewModel {
     using GARDENOR.Framework;
     using GARDENOR.Framework.Extensions;
     using GARDENOR.Framework.Utilities;
-    using GARDENOR.WaveAppraise.Extensions;
     using GARDENOR.WaveAppraise.Licensing;
     using GARDENOR.WaveAppraise.Logging;
     using GARDENOR.WaveAppraise.Model;

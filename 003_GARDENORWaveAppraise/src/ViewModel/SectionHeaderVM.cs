@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using GARDENOR.Framework.EventAggregator;
-using GARDENOR.WaveAppraise.Events;
 using log4net;
 
 namespace GARDENOR.WaveAppraise.ViewModel
@@ -103,7 +101,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
                 {
                     // Writes the field directly rather than through SelectedSection, so the setter
                     // does not start another walk up the tree.
-                    this.SetProperty(ref selectedSection, lastDescendant, nameof(HandleDescendentWasSelected));
+                    this.SetProperty(ref selectedSection, lastDescendant, nameof(SelectedSection));
                     
                     if(lastDescendant != null)
                     {

@@ -1,6 +1,4 @@
 using System.Reflection;
-using GARDENOR.Framework.EventAggregator;
-using GARDENOR.WaveAppraise.Events;
 using log4net;
 
 namespace GARDENOR.WaveAppraise.ViewModel

@@ -3,7 +3,6 @@ using GARDENOR.Framework.Calculation;
 using GARDENOR.Framework.Converters;
 using GARDENOR.Framework.Extensions;
 using GARDENOR.WaveAppraise.Calculation;
-using GARDENOR.WaveAppraise.Extensions;
 using GARDENOR.WaveAppraise.Model;
 using GARDENOR.WaveAppraise.Settings;
 using MaterialDesignThemes.Wpf;
@@ -25,15 +24,12 @@ namespace GARDENOR.WaveAppraise.ViewModel
     /// </summary>
     public abstract class WaveformCollectionVM : SectionHeaderVM
     {
-        public WaveformCollectionVM(ImportedWaveformCollection importedWaveformCollection, Standard standardSettings, Settings.Display displaySettings, SectionHeaderVM parent, string category) : base(parent, category)
+        public WaveformCollectionVM(ImportedWaveformCollection importedWaveformCollection, Settings.Standard standardSettings, Settings.Display displaySettings, SectionHeaderVM parent, string category) : base(parent, category)
         {
             StandardSettings = standardSettings;
             DisplaySettings = displaySettings;
             ImportedWaveformCollection = importedWaveformCollection;
-            // Reprocessing runs before the event subscription, so CalculationManagerVM must refer
-            // to the manager it creates; subscribing first would hit a null manager.
             ReprocessImportedWaveforms();
-            CalculationManagerVM.UserSelectedAResult += CalculationManagerViewModel_UserSelectedAResult;
         }
 
         public abstract DUTType DUTType { get; }
@@ -67,7 +63,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
         public ICommand CloseAllImportedWaveformSetsButThisCommand { get { return closeAllImportedWaveformSetsButThisCommand ?? (closeAllImportedWaveformSetsButThisCommand = new DelegateCommand<WaveformSetVM>((waveformSetVM) => { var wvms = waveformSetVMs.Where(w => w != waveformSetVM).ToList(); RemoveWaveformSets(wvms); })); } }
         public ICommand CloseAllImportedWaveformSetsCommand { get { return closeAllImportedWaveformSetsCommand ?? (closeAllImportedWaveformSetsCommand = new DelegateCommand(() => { RemoveWaveformSets(waveformSetVMs.ToList()); })); } }
 
-        protected Standard StandardSettings { get; private set; }
+        protected Settings.Standard StandardSettings { get; private set; }
         protected Settings.Display DisplaySettings { get; private set; }
 
         public abstract WaveformType WaveformType { get; }
@@ -87,12 +83,16 @@ namespace GARDENOR.WaveAppraise.ViewModel
         public void ReprocessImportedWaveforms()
         {
             Logger.Info("Reprocessing all waveforms...");
-            // A fresh manager discards every earlier cached result; the overview is generated
-            // after syncing so it sees the sorted sets.
+            // A fresh manager discards every earlier cached result, so result clicks are
+            // listened to on the new manager's view model. The overview is generated once and kept,
+            // so a selected overview stays selected.
+            if (waveAppraiseCalculationManager != null)
+                CalculationManagerVM.UserSelectedAResult -= CalculationManagerViewModel_UserSelectedAResult;
             waveAppraiseCalculationManager = GenerateCalculationManager();
+            CalculationManagerVM.UserSelectedAResult += CalculationManagerViewModel_UserSelectedAResult;
             this.RaisePropertyChanged(nameof(CalculationManagerVM));
             SyncAndSortWaveformSetVMs();
-            WaveformOverviewVM = GenerateWaveformOverviewVM();
+            WaveformOverviewVM = WaveformOverviewVM ?? GenerateWaveformOverviewVM();
             Logger.Debug("Reprocessing all waveforms complete.");
         }
 
@@ -187,7 +187,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
                     // set's index; an index out of range gives null, which is only logged.
                     var wpvm = wsvm.SubSections.ElementAtOrDefault((e as ResultSelectedEventArgs).EventNumber) as WaveformPageVM;
                     if (wpvm != null)
-                        SelectedSection = wpvm;
+                        wsvm.SelectedSection = wpvm;
                     else
                         Logger.Warn("User selected a non-existent calculation event: " + (e as ResultSelectedEventArgs).EventNumber);
                 }
@@ -397,7 +397,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 
             // Sets are ordered by magnitude, positive before negative at equal magnitude, e.g.
             // 250, -250, 500, -500. Cache event numbers follow this order.
-            var orderedEnumerable = orderedWaveformSetVMs.OrderBy(w => Math.Abs(w.Voltage)).ThenBy(w => w.Voltage < 0);
+            var orderedEnumerable = orderedWaveformSetVMs.OrderBy(w => System.Math.Abs(w.Voltage)).ThenBy(w => w.Voltage < 0);
             // Notifications stay suppressed while the list is cleared, refilled and cached, so
             // bindings never see the empty or half-filled list; the flag is cleared once caching
             // is done.
@@ -431,7 +431,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
             // (negative on a tie) is selected.
             if (waveformSetVMsWithNewWaveformPageVMs.Any())
             {
-                var orderedWaveFormSetVMsWithNewWaveformPageVMs = waveformSetVMsWithNewWaveformPageVMs.OrderBy(w => Math.Abs(w.Voltage)).ThenBy(w => w.Voltage < 0);
+                var orderedWaveFormSetVMsWithNewWaveformPageVMs = waveformSetVMsWithNewWaveformPageVMs.OrderBy(w => System.Math.Abs(w.Voltage)).ThenBy(w => w.Voltage < 0);
                 SelectedSection = orderedWaveFormSetVMsWithNewWaveformPageVMs.LastOrDefault();
             }
             else if (SelectedSection != null && SelectedSection != this.WaveformOverviewVM && !orderedWaveformSetVMs.Contains(SelectedSection))
