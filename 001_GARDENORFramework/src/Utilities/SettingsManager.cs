@@ -66,7 +66,7 @@ namespace GARDENOR.Framework.Utilities
                         Logger.Error("The settings section " + property.Name + " could not be read, its defaults are used.", ex);
                     }
                 }
-                if (property.GetValue(this) == null && !property.PropertyType.IsAbstract)
+                if (property.GetValue(this) == null)
                 {
                     property.SetValue(this, Activator.CreateInstance(property.PropertyType));
                 }

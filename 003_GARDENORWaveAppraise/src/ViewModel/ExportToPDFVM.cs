@@ -6,7 +6,6 @@ using GARDENOR.Framework.Units;
 using GARDENOR.WaveAppraise.Model;
 using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
-using MigraDocCore.DocumentObjectModel.Shapes;
 using MigraDocCore.DocumentObjectModel.Tables;
 using MigraDocCore.Rendering;
 using Prism.Commands;

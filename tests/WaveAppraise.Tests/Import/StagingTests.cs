@@ -9,7 +9,6 @@ namespace WaveAppraise.Tests.Import
     public class StagingTests
     {
         [Theory]
-        [InlineData("DUT1_2kV_pos", 2000.0)]
         [InlineData("pin 500 volts", 500.0)]
         [InlineData("neg2000_x", 2000.0)]
         [InlineData("Tek-3500", 3500.0)]

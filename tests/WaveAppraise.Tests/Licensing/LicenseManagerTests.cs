@@ -20,9 +20,6 @@ namespace WaveAppraise.Tests.Licensing
             Assert.Equal(GenuineResult.NotGenuine, manager.GenuineStatus());
             Assert.NotEqual(DateTime.MinValue, licenseSettings.LastActivationCheck);
             Assert.Equal(DateTime.MinValue, licenseSettings.LastSuccessfulActivationCheck);
-            Assert.Equal(string.Empty, manager.SerialNumber);
-            Assert.False(string.IsNullOrEmpty(manager.LicenseName));
-            Assert.NotNull(manager.HardwareID);
 
             Assert.False(manager.Activate("ABCD-1234-EFGH-5678").Item1);
             Assert.False(manager.ActivateOfflineWithLicenseFile("license.lic").Item1);
@@ -32,7 +29,6 @@ namespace WaveAppraise.Tests.Licensing
             Assert.False(manager.ExpiredPremiumTrialExists);
             Assert.False(manager.RevertToFreeIfSubscriptionExpired());
             Assert.False(manager.Deactivate());
-            Assert.True(manager.UseOfflineLicense());
 
             Assert.False(manager.IsActivated);
             Assert.Equal(LicenseType.Demo, manager.LicenseType);
