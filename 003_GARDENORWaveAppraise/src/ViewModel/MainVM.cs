@@ -725,9 +725,8 @@ namespace GARDENOR.WaveAppraise.ViewModel {
             if (waveformCollectionVMsThatShouldNavigateToNewItems.Any())
             {
                 // Only the first collection that gained items is selected, following the order of
-                // SubSections. Its last subsection is assumed to hold the newest items.
+                // SubSections; it has already selected the set holding its new items.
                 WaveformCollectionVM wcvmFirst = waveformCollectionVMsThatShouldNavigateToNewItems.First();
-                wcvmFirst.SelectedSection = wcvmFirst.SubSections.Last();
                 this.SelectedSection = wcvmFirst;
             }
         }

@@ -90,6 +90,9 @@ namespace GARDENOR.WaveAppraise.ViewModel
                 CalculationManagerVM.UserSelectedAResult -= CalculationManagerViewModel_UserSelectedAResult;
             waveAppraiseCalculationManager = GenerateCalculationManager();
             CalculationManagerVM.UserSelectedAResult += CalculationManagerViewModel_UserSelectedAResult;
+            // Every page is recalculated with the new manager's settings, not only the new ones.
+            foreach (var waveform in ImportedWaveformCollection.WaveformSets.SelectMany(s => s.IndividualWaveforms))
+                waveform.PipelineOutputCache = null;
             this.RaisePropertyChanged(nameof(CalculationManagerVM));
             SyncAndSortWaveformSetVMs();
             WaveformOverviewVM = WaveformOverviewVM ?? GenerateWaveformOverviewVM();
