@@ -102,9 +102,9 @@ namespace GARDENOR.WaveAppraise.ViewModel
 
                     if (saveResult.Value && !String.IsNullOrWhiteSpace(saveFileDialog.FileName))
                     {
-                        // DotNetZip only records the target path here; nothing is written to disk
-                        // until Save, so a cancelled or failed export leaves no partial archive.
-                        ZipFile saveZipFile = new ZipFile(saveFileDialog.FileName);
+                        // A new archive is built in memory and written only by Save, which replaces
+                        // an existing file, so a failed export leaves no partial archive.
+                        ZipFile saveZipFile = new ZipFile();
                         // AddEntry keeps a reference to each stream instead of copying it, so
                         // every stream must stay open until Save has read it and is disposed only
                         // in the finally block.
@@ -179,7 +179,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
                             this.ExportHeaderVM.MainVM.SelectedSection = this.ExportHeaderVM;
                             RenderExtensions.WaitForRenderToComplete();
 
-                            saveZipFile.Save();
+                            saveZipFile.Save(saveFileDialog.FileName);
                             // The folder is remembered only after a successful Save, so a failed
                             // export keeps the previous directory.
                             ExportSettings.LastSaveDirectory = System.IO.Path.GetDirectoryName(saveFileDialog.FileName);
@@ -210,8 +210,8 @@ namespace GARDENOR.WaveAppraise.ViewModel
         /// <summary>
         /// Adds one PNG entry named after the waveform. For example, a voltage of 500 gives
         /// "_+0500", -500 gives "_-0500" because the sign comes from formatting, and 0 gives
-        /// "_0000". Pages add the pulse number, so pulse 7 gives "_007". Two entries with the same
-        /// name make AddEntry throw.
+        /// "_0000". Pages add their position in the set, so the seventh page gives "_007". Two entries
+        /// with the same name make AddEntry throw.
         /// </summary>
         private static MemoryStream AddProcessedWaveformAsPNGToZip(ZipFile saveZipFile, SectionBaseVM sbvm, WaveformCollectionVM parentWCVM)
         {
@@ -234,7 +234,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
                     wpvm.WaveformType.ToString() + "_" +
                     (EnumDisplayDescriptionConverter.GetDescription(wpvm.DUTType)) +
                     (wpvm.Voltage > 0 ? "_+" : "_") + wpvm.Voltage.ToString("0000", System.Globalization.CultureInfo.InvariantCulture) + "_" +
-                    wpvm.ImportedWaveform.PulseNumber.ToString("000") + ".png";
+                    (wpvm.IndexInParentSubSections() + 1).ToString("000") + ".png";
             }
 
             MemoryStream stream = SaveProcessedWaveformAsPNGToStream(sbvm, parentWCVM);

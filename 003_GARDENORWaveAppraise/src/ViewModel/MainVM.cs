@@ -533,7 +533,7 @@ namespace GARDENOR.WaveAppraise.ViewModel {
                                       {
                                           try
                                           {
-                                              using (ZipFile zip = new ZipFile(fullPathName))
+                                              using (ZipFile zip = new ZipFile())
                                               {
                                                   if (!cancellationTokenSource.IsCancellationRequested)
                                                   {
@@ -629,7 +629,7 @@ namespace GARDENOR.WaveAppraise.ViewModel {
                                                               // memory.
                                                               if (!cancellationTokenSource.IsCancellationRequested)
                                                               {
-                                                                  zip.Save();
+                                                                  zip.Save(fullPathName);
                                                               }
                                                           }
                                                       }

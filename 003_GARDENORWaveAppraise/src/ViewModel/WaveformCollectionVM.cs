@@ -150,6 +150,8 @@ namespace GARDENOR.WaveAppraise.ViewModel
             if (section != null && section is WaveformSetVM)
             {
                 var wsvm = section as WaveformSetVM;
+                // The set's combined waveform is shown, so no pulse of it stays selected.
+                wsvm.SelectedSection = null;
                 Logger.Info("Displaying the WaveformSetVM " + wsvm.WaveformType + " " + wsvm.DUTType + " " + wsvm.Voltage + "V Combined Waveform");
                 waveAppraiseCalculationManager.ShowSelectedWaveformBuckets();
                 AppendCombinedWaveformToCache(wsvm.ImportedWaveformSet.CombinedWaveform, waveformSetVMs.IndexOf(wsvm));
@@ -246,9 +248,9 @@ namespace GARDENOR.WaveAppraise.ViewModel
                 if (selectedSectionCache != null && selectedSectionCache != this.WaveformOverviewVM && !this.waveformSetVMs.Contains(selectedSectionCache))
                 {
                     // If the removed selection was the last one, the new last set is selected; if
-                    // no sets remain, the selection becomes null.
+                    // no sets remain, the overview is selected.
                     if (this.waveformSetVMs.Count <= selectedWaveformSetVMIndex)
-                        this.SelectedSection = this.waveformSetVMs.LastOrDefault();
+                        this.SelectedSection = this.waveformSetVMs.LastOrDefault() ?? (SectionBaseVM)this.WaveformOverviewVM;
                     else
                         this.SelectedSection = this.waveformSetVMs.ElementAtOrDefault(selectedWaveformSetVMIndex);
                 }
@@ -440,7 +442,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
             else if (SelectedSection != null && SelectedSection != this.WaveformOverviewVM && !orderedWaveformSetVMs.Contains(SelectedSection))
             {
                 var set = waveformSetVMs.LastOrDefault();
-                SelectedSection = set;
+                SelectedSection = set ?? (SectionBaseVM)this.WaveformOverviewVM;
             }
             else if (SelectedSection != null && SelectedSection == this.WaveformOverviewVM)
             {

@@ -72,10 +72,10 @@ namespace GARDENOR.Framework.Calculation.View
         }
 
         /// <summary>
-        /// Zero means no collection has been shown yet; a cleared context resets to it so the next
-        /// data counts as a new collection.
+        /// int.MinValue means no collection has been shown yet (0 is a real collection ID); a cleared
+        /// context resets to it so the next data counts as a new collection.
         /// </summary>
-        private int currentResultCollectionID = 0;
+        private int currentResultCollectionID = int.MinValue;
         private void HandleNewDataAvailableEvent(object sender, EventArgs e)
         {
             bool allowObsoleteDataToPersist = dataContext.AllowObsoleteDataToPersist;
@@ -88,7 +88,7 @@ namespace GARDENOR.Framework.Calculation.View
 
         private void HandleDataClearedEvent(object sender, EventArgs e)
         {
-            currentResultCollectionID = 0;
+            currentResultCollectionID = int.MinValue;
         }
 
         protected abstract void HandleDataContextChanged();
