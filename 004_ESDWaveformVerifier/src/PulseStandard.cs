@@ -5,27 +5,42 @@ namespace ESDWaveformVerifier
 {
     /// <summary>
     /// Common ground of the standards. The waveform is sorted by time and its currents are multiplied by the
-    /// polarity s (+1 when the signed voltage is zero or positive, else -1), so every pulse is measured as a
-    /// positive one; signed results are multiplied by s again. A waveform with fewer than three points or any
-    /// NaN counts as empty: its values are NaN, its points (NaN, NaN) and its verdicts false, while the limits
-    /// still follow from the voltage. All evaluation happens in the constructors; the members only report.
+    /// polarity (+1 when the signed voltage is zero or positive, else -1), so every pulse is measured as a
+    /// positive one; signed results are multiplied by the polarity again. A waveform with fewer than three
+    /// points or any NaN counts as empty: its values are NaN, its points (NaN, NaN) and its verdicts false,
+    /// while the limits still follow from the voltage. All evaluation happens in the constructors; the members
+    /// only report.
     /// </summary>
     public abstract class PulseStandard : IPulseStandard
     {
-        private protected readonly double[] T, A;
-        private protected readonly double Sign;
+        /// <summary>
+        /// The sample times in seconds, in ascending order.
+        /// </summary>
+        protected readonly double[] times;
+        /// <summary>
+        /// The sample currents in amperes, multiplied by the polarity, at the same index as their times.
+        /// </summary>
+        protected readonly double[] currents;
+        /// <summary>
+        /// +1 when the signed voltage is zero or positive, else -1.
+        /// </summary>
+        protected readonly double polarity;
 
-        private protected PulseStandard(Waveform waveform, double signedVoltage)
+        /// <summary>
+        /// Sorts the waveform by time and normalises its currents to a positive pulse; an empty waveform when it has
+        /// fewer than three points or any NaN.
+        /// </summary>
+        protected PulseStandard(Waveform waveform, double signedVoltage)
         {
-            Sign = signedVoltage >= 0 ? 1 : -1;
-            var points = (waveform?.DataPoints ?? new DataPoint[0]).OrderBy(p => p.X).ToArray();
-            if (points.Length < 3 || points.Any(p => double.IsNaN(p.X) || double.IsNaN(p.Y)))
+            polarity = signedVoltage >= 0 ? 1 : -1;
+            var points = (waveform?.DataPoints ?? new DataPoint[0]).OrderBy(point => point.X).ToArray();
+            if (points.Length < 3 || points.Any(point => double.IsNaN(point.X) || double.IsNaN(point.Y)))
             {
                 points = new DataPoint[0];
             }
 
-            T = points.Select(p => p.X).ToArray();
-            A = points.Select(p => Sign * p.Y).ToArray();
+            times = points.Select(point => point.X).ToArray();
+            currents = points.Select(point => polarity * point.Y).ToArray();
         }
 
         public double PeakCurrentValue { get; private set; }
@@ -41,22 +56,23 @@ namespace ESDWaveformVerifier
         public bool RiseTimeIsPassing { get; private set; }
 
         /// <summary>
-        /// Reports the peak current ip (at sample p; p &lt; 0 when there is none) against minimum..maximum and
-        /// measures the rise time from 10 % to 90 % of ip, searching back from the peak, but not before
-        /// sample floor, against riseMinimum..riseMaximum (seconds).
+        /// Reports the peak current peakCurrent (at sample peakIndex; peakIndex &lt; 0 when there is none) against
+        /// minimum..maximum and measures the rise time from 10 % to 90 % of peakCurrent, searching back from the peak,
+        /// but not before sample floor, against riseMinimum..riseMaximum (seconds).
         /// </summary>
-        private protected void MeasurePeakAndRise(int p, double ip, double minimum, double maximum,
+        protected void MeasurePeakAndRise(int peakIndex, double peakCurrent, double minimum, double maximum,
             double riseMinimum, double riseMaximum, int floor = 0)
         {
-            PeakCurrentValue = Sign * ip;
-            PeakCurrentDataPoint = Point(p < 0 ? double.NaN : T[p], ip);
-            PeakCurrentAllowedMinimum = Sign * minimum;
-            PeakCurrentAllowedMaximum = Sign * maximum;
-            PeakCurrentIsPassing = Within(ip, minimum, maximum);
+            PeakCurrentValue = polarity * peakCurrent;
+            PeakCurrentDataPoint = Point(peakIndex < 0 ? double.NaN : times[peakIndex], peakCurrent);
+            PeakCurrentAllowedMinimum = polarity * minimum;
+            PeakCurrentAllowedMaximum = polarity * maximum;
+            PeakCurrentIsPassing = Within(peakCurrent, minimum, maximum);
 
-            double start = Cross(0.1 * ip, p, -1, floor), end = Cross(0.9 * ip, p, -1, floor);
-            RiseTimeStartDataPoint = Point(start, 0.1 * ip);
-            RiseTimeEndDataPoint = Point(end, 0.9 * ip);
+            double start = Cross(0.1 * peakCurrent, peakIndex, -1, floor);
+            double end = Cross(0.9 * peakCurrent, peakIndex, -1, floor);
+            RiseTimeStartDataPoint = Point(start, 0.1 * peakCurrent);
+            RiseTimeEndDataPoint = Point(end, 0.9 * peakCurrent);
             RiseTimeValue = end - start;
             RiseTimeAllowedMinimum = riseMinimum;
             RiseTimeAllowedMaximum = riseMaximum;
@@ -64,18 +80,18 @@ namespace ESDWaveformVerifier
         }
 
         /// <summary>First index of the largest sample at or after index from; -1 when there is none.</summary>
-        private protected int ArgMax(int from)
+        protected int ArgMax(int from)
         {
-            int m = -1;
-            for (int i = from; i < A.Length; i++)
+            int largestIndex = -1;
+            for (int i = from; i < currents.Length; i++)
             {
-                if (m < 0 || A[i] > A[m])
+                if (largestIndex < 0 || currents[i] > currents[largestIndex])
                 {
-                    m = i;
+                    largestIndex = i;
                 }
             }
 
-            return m;
+            return largestIndex;
         }
 
         /// <summary>
@@ -83,28 +99,29 @@ namespace ESDWaveformVerifier
         /// sample below level and returns the time where the line from the sample before it crosses level.
         /// NaN when start is below level or the walk ends first.
         /// </summary>
-        private protected double Cross(double level, int start, int step, int floor = 0)
+        protected double Cross(double level, int start, int step, int floor = 0)
         {
-            for (int i = start; i >= floor && i >= 0 && i < A.Length; i += step)
+            for (int i = start; i >= floor && i >= 0 && i < currents.Length; i += step)
             {
-                if (A[i] < level)
+                if (currents[i] < level)
                 {
-                    int j = i - step;
-                    return i == start ? double.NaN : T[j] + (level - A[j]) * (T[i] - T[j]) / (A[i] - A[j]);
+                    int previous = i - step;
+                    return i == start ? double.NaN
+                        : times[previous] + (level - currents[previous]) * (times[i] - times[previous]) / (currents[i] - currents[previous]);
                 }
             }
 
             return double.NaN;
         }
 
-        /// <summary>The point (t, s·current); (NaN, NaN) when t is NaN.</summary>
-        private protected DataPoint Point(double t, double current)
+        /// <summary>The point (time, polarity·current); (NaN, NaN) when time is NaN.</summary>
+        protected DataPoint Point(double time, double current)
         {
-            return double.IsNaN(t) ? new DataPoint(double.NaN, double.NaN) : new DataPoint(t, Sign * current);
+            return double.IsNaN(time) ? new DataPoint(double.NaN, double.NaN) : new DataPoint(time, polarity * current);
         }
 
         /// <summary>Inclusive range test; NaN never passes.</summary>
-        private protected static bool Within(double value, double minimum, double maximum)
+        protected static bool Within(double value, double minimum, double maximum)
         {
             return value >= minimum && value <= maximum;
         }

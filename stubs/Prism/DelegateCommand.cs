@@ -59,11 +59,6 @@ namespace Prism.Commands
             executeMethod();
         }
 
-        public bool CanExecute()
-        {
-            return canExecuteMethod();
-        }
-
         protected override void Execute(object parameter)
         {
             Execute();
@@ -71,7 +66,7 @@ namespace Prism.Commands
 
         protected override bool CanExecute(object parameter)
         {
-            return CanExecute();
+            return canExecuteMethod();
         }
     }
 
@@ -81,27 +76,15 @@ namespace Prism.Commands
     public class DelegateCommand<T> : DelegateCommandBase
     {
         private readonly Action<T> executeMethod;
-        private readonly Func<T, bool> canExecuteMethod;
 
         public DelegateCommand(Action<T> executeMethod)
-            : this(executeMethod, (o) => true)
-        {
-        }
-
-        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
         {
             this.executeMethod = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
-            this.canExecuteMethod = canExecuteMethod ?? throw new ArgumentNullException(nameof(canExecuteMethod));
         }
 
         public void Execute(T parameter)
         {
             executeMethod(parameter);
-        }
-
-        public bool CanExecute(T parameter)
-        {
-            return canExecuteMethod(parameter);
         }
 
         protected override void Execute(object parameter)
@@ -111,7 +94,7 @@ namespace Prism.Commands
 
         protected override bool CanExecute(object parameter)
         {
-            return CanExecute((T)parameter);
+            return true;
         }
     }
 }

@@ -3,7 +3,6 @@ using GARDENOR.Math.DataTypes;
 using GARDENOR.WaveAppraise.Model;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace GARDENOR.WaveAppraise.Import
@@ -51,14 +50,7 @@ namespace GARDENOR.WaveAppraise.Import
 				if (dataPoints.Count() > 0)
 				{
 					var rawWaveform = new Waveform(dataPoints);
-					ImportedWaveform waveform = new ImportedWaveform(rawWaveform, ImportScriptDataProvider.URI, null);
-
-					// The date is only set for real files; a URI not on disk keeps no date.
-					if (File.Exists(ImportScriptDataProvider.URI))
-					{
-						// File information could highlight date of creation attributes
-						waveform.Date = File.GetLastWriteTime(ImportScriptDataProvider.URI);
-					}
+					ImportedWaveform waveform = CreateImportedWaveform(rawWaveform);
 					cachedImportedWaveform = new List<ImportedWaveform>() { waveform };
 				}
 				else { cachedImportedWaveform = new List<ImportedWaveform>(); }

@@ -3,7 +3,6 @@ using GARDENOR.Math.DataTypes;
 using GARDENOR.WaveAppraise.Model;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace GARDENOR.WaveAppraise.Import
@@ -19,11 +18,6 @@ namespace GARDENOR.WaveAppraise.Import
 	{
 		public RigolCSVImportScript(IImportScriptDataProvider importScriptDataProvider) : base(importScriptDataProvider)
 		{
-		}
-
-		public override bool FormatMatches()
-		{
-			return Waveforms.Any();
 		}
 
 		protected override IEnumerable<ImportedWaveform> ImportImplementation()
@@ -60,12 +54,7 @@ namespace GARDENOR.WaveAppraise.Import
 			}
 			if (dataPoints.Any())
 			{
-				var waveform = new ImportedWaveform(new Waveform(dataPoints, AxisType.Voltage), ImportScriptDataProvider.URI, null);
-				if (File.Exists(ImportScriptDataProvider.URI))
-				{
-					waveform.Date = File.GetLastWriteTime(ImportScriptDataProvider.URI);
-				}
-				importedWaveforms.Add(waveform);
+				importedWaveforms.Add(CreateImportedWaveform(new Waveform(dataPoints, AxisType.Voltage)));
 			}
 			return importedWaveforms;
 		}

@@ -8,9 +8,9 @@ using System.Xml.Linq;
 namespace GARDENOR.WaveAppraise.Import
 {
 	/// <summary>
-	/// Reads a Scimitar XML file. The repo gives no layout for it; read plainly, it holds under its root one or more
-	/// Waveform elements, each with the data elements of a WaveX waveform (WaveformType, DUTType, Voltage, CurrentProbe,
-	/// Attenuation, Date, ... as WaveXMLExportScript writes them) and its own YAxisType and DataPoints (DataPoint with X and Y).
+	/// Reads a Scimitar XML file: one or more Waveform elements anywhere under its root, each with the data elements of
+	/// a WaveX waveform (WaveformType, DUTType, Voltage, CurrentProbe, Attenuation, Date, ... as WaveXMLExportScript writes
+	/// them) and its own YAxisType and DataPoints (DataPoint with X and Y).
 	/// </summary>
 	public class ScimitarXMLImportScript : ImportScript
 	{

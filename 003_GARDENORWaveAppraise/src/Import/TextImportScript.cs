@@ -1,4 +1,6 @@
 using GARDENOR.Framework.Extensions;
+using GARDENOR.Math.DataTypes;
+using GARDENOR.WaveAppraise.Model;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,6 +19,14 @@ namespace GARDENOR.WaveAppraise.Import
 		}
 
 		/// <summary>
+		/// Matches when the data gives at least one waveform.
+		/// </summary>
+		public override bool FormatMatches()
+		{
+			return Waveforms.Any();
+		}
+
+		/// <summary>
 		/// Reads the whole data source as text.
 		/// </summary>
 		protected string GetDataToParseAsString()
@@ -25,6 +35,22 @@ namespace GARDENOR.WaveAppraise.Import
 			{
 				return reader.ReadToEnd();
 			}
+		}
+
+		/// <summary>
+		/// A new imported waveform of the data source, dated with the file's last write time.
+		/// </summary>
+		protected ImportedWaveform CreateImportedWaveform(Waveform rawWaveform)
+		{
+			ImportedWaveform waveform = new ImportedWaveform(rawWaveform, ImportScriptDataProvider.URI, null);
+
+			// The date is only set for real files; a URI not on disk keeps no date.
+			if (File.Exists(ImportScriptDataProvider.URI))
+			{
+				// File information could highlight date of creation attributes
+				waveform.Date = File.GetLastWriteTime(ImportScriptDataProvider.URI);
+			}
+			return waveform;
 		}
 
 		/// <summary>

@@ -30,37 +30,39 @@ namespace ESDWaveformVerifier.CDMJS002
             : base(waveform, signedVoltage)
         {
             double[] row = Limits[(isLargeTarget ? 1 : 0) + (oscilloscopeIsHighBandwidth ? 2 : 0)];
-            double nominal = NominalPeakCurrent(row, System.Math.Abs(signedVoltage)), tolerance = row[5];
-            int m = ArgMax(0);
-            double ip = m < 0 ? double.NaN : A[m];
-            MeasurePeakAndRise(m, ip, nominal * (1 - tolerance), nominal * (1 + tolerance), 0, row[6]);
+            double nominal = NominalPeakCurrent(row, System.Math.Abs(signedVoltage));
+            double tolerance = row[5];
+            int peakIndex = ArgMax(0);
+            double peakCurrent = peakIndex < 0 ? double.NaN : currents[peakIndex];
+            MeasurePeakAndRise(peakIndex, peakCurrent, nominal * (1 - tolerance), nominal * (1 + tolerance), 0, row[6]);
 
-            double start = Cross(0.5 * ip, m, -1), end = Cross(0.5 * ip, m, +1);
-            FullWidthHalfMaxStartDataPoint = Point(start, 0.5 * ip);
-            FullWidthHalfMaxEndDataPoint = Point(end, 0.5 * ip);
+            double start = Cross(0.5 * peakCurrent, peakIndex, -1);
+            double end = Cross(0.5 * peakCurrent, peakIndex, +1);
+            FullWidthHalfMaxStartDataPoint = Point(start, 0.5 * peakCurrent);
+            FullWidthHalfMaxEndDataPoint = Point(end, 0.5 * peakCurrent);
             FullWidthHalfMaxValue = end - start;
             FullWidthHalfMaxAllowedMinimum = row[7];
             FullWidthHalfMaxAllowedMaximum = row[8];
             FullWidthHalfMaxIsPassing = Within(FullWidthHalfMaxValue, row[7], row[8]);
 
-            int u = m;
-            while (u >= 0 && u < A.Length && A[u] >= 0)
+            int undershootIndex = peakIndex;
+            while (undershootIndex >= 0 && undershootIndex < currents.Length && currents[undershootIndex] >= 0)
             {
-                u++;
+                undershootIndex++;
             }
 
-            while (u >= 0 && u + 1 < A.Length && A[u + 1] < A[u])
+            while (undershootIndex >= 0 && undershootIndex + 1 < currents.Length && currents[undershootIndex + 1] < currents[undershootIndex])
             {
-                u++;
+                undershootIndex++;
             }
 
-            bool undershoot = u >= 0 && u < A.Length;
-            double ip2 = m < 0 ? double.NaN : undershoot ? -A[u] : 0;
-            UndershootValue = -Sign * ip2;
-            UndershootDataPoint = undershoot ? Point(T[u], -ip2) : Point(end, m < 0 ? double.NaN : 0);
+            bool undershoot = undershootIndex >= 0 && undershootIndex < currents.Length;
+            double undershootCurrent = peakIndex < 0 ? double.NaN : undershoot ? -currents[undershootIndex] : 0;
+            UndershootValue = -polarity * undershootCurrent;
+            UndershootDataPoint = undershoot ? Point(times[undershootIndex], -undershootCurrent) : Point(end, peakIndex < 0 ? double.NaN : 0);
             UndershootAllowedMaximumPercent = row[9];
-            UndershootAllowedMaximumValue = -Sign * row[9] * ip;
-            UndershootIsPassing = Within(ip2, 0, row[9] * ip);
+            UndershootAllowedMaximumValue = -polarity * row[9] * peakCurrent;
+            UndershootIsPassing = Within(undershootCurrent, 0, row[9] * peakCurrent);
         }
 
         public DataPoint FullWidthHalfMaxStartDataPoint { get; }

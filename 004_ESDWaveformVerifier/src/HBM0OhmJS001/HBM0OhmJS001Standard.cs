@@ -24,71 +24,79 @@ namespace ESDWaveformVerifier.HBM0OhmJS001
         {
             double window = peakCurrentDerivationOffsetTime;
             int first = 0;
-            while (compensateForNoise && first < T.Length && T[first] < compensateForNoiseCutoffTime)
+            while (compensateForNoise && first < times.Length && times[first] < compensateForNoiseCutoffTime)
             {
                 first++;
             }
 
-            int m = ArgMax(first), p = m;
-            IpsMaxDataPoint = Point(m < 0 ? double.NaN : T[m], m < 0 ? double.NaN : A[m]);
-            double dip = m < 0 ? double.NaN : A[m];
-            for (int q = m + 1; findDoublePeak && m >= 0 && q + 1 < A.Length && T[q] <= T[m] + window; q++)
+            int largestIndex = ArgMax(first);
+            int peakIndex = largestIndex;
+            IpsMaxDataPoint = Point(largestIndex < 0 ? double.NaN : times[largestIndex], largestIndex < 0 ? double.NaN : currents[largestIndex]);
+            double dip = largestIndex < 0 ? double.NaN : currents[largestIndex];
+            for (int humpIndex = largestIndex + 1; findDoublePeak && largestIndex >= 0 && humpIndex + 1 < currents.Length
+                && times[humpIndex] <= times[largestIndex] + window; humpIndex++)
             {
-                dip = System.Math.Min(dip, A[q]);
-                if (A[q - 1] < A[q] && A[q] >= A[q + 1] && A[q] >= doublePeakLowerPercentCutoff / 100 * A[m]
-                    && A[q] - dip >= doublePeakPercentIncrease / 100 * A[m])
+                dip = System.Math.Min(dip, currents[humpIndex]);
+                if (currents[humpIndex - 1] < currents[humpIndex] && currents[humpIndex] >= currents[humpIndex + 1]
+                    && currents[humpIndex] >= doublePeakLowerPercentCutoff / 100 * currents[largestIndex]
+                    && currents[humpIndex] - dip >= doublePeakPercentIncrease / 100 * currents[largestIndex])
                 {
-                    p = q;
+                    peakIndex = humpIndex;
                     break;
                 }
             }
 
-            // Fit in u = (t - centre) / half over the window [tp, tp + window], then expand to absolute time.
-            int[] fitted = Enumerable.Range(0, T.Length).Where(i => p >= 0 && T[i] >= T[p] && T[i] <= T[p] + window).ToArray();
-            double tp = p < 0 ? double.NaN : T[p], half = window / 2, centre = tp + half;
-            double[] b = fitted.Length < 2 ? null
-                : LeastSquares(fitted.Select(i => (T[i] - centre) / half).ToArray(), fitted.Select(i => A[i]).ToArray(),
+            // Fit in u = (t - centre) / half over the window [peakTime, peakTime + window], then expand to absolute time.
+            int[] fitted = Enumerable.Range(0, times.Length)
+                .Where(i => peakIndex >= 0 && times[i] >= times[peakIndex] && times[i] <= times[peakIndex] + window).ToArray();
+            double peakTime = peakIndex < 0 ? double.NaN : times[peakIndex];
+            double half = window / 2;
+            double centre = peakTime + half;
+            double[] scaledCoefficients = fitted.Length < 2 ? null
+                : LeastSquares(fitted.Select(i => (times[i] - centre) / half).ToArray(), fitted.Select(i => currents[i]).ToArray(),
                     System.Math.Min(5, fitted.Length - 1));
-            double[] a = new double[6];
+            double[] coefficients = new double[6];
             for (int j = 0; j < 6; j++)
             {
-                a[j] = b == null ? double.NaN : 0;
-                for (int k = j; b != null && k < b.Length; k++)
+                coefficients[j] = scaledCoefficients == null ? double.NaN : 0;
+                for (int k = j; scaledCoefficients != null && k < scaledCoefficients.Length; k++)
                 {
-                    a[j] += b[k] * Binomial(k, j) * System.Math.Pow(-centre, k - j) / System.Math.Pow(half, k);
+                    coefficients[j] += scaledCoefficients[k] * Binomial(k, j) * System.Math.Pow(-centre, k - j) / System.Math.Pow(half, k);
                 }
             }
 
-            AbsoluteIpsPolynomial = new FifthDegreePolynomial(a[0], a[1], a[2], a[3], a[4], a[5]);
-            double Fit(double t)
+            AbsoluteIpsPolynomial = new FifthDegreePolynomial(coefficients[0], coefficients[1], coefficients[2], coefficients[3],
+                coefficients[4], coefficients[5]);
+            double Fit(double time)
             {
-                double sum = b == null ? double.NaN : 0;
-                for (int k = (b?.Length ?? 0) - 1; k >= 0; k--)
+                double sum = scaledCoefficients == null ? double.NaN : 0;
+                for (int k = (scaledCoefficients?.Length ?? 0) - 1; k >= 0; k--)
                 {
-                    sum = sum * (t - centre) / half + b[k];
+                    sum = sum * (time - centre) / half + scaledCoefficients[k];
                 }
 
                 return sum;
             }
 
-            double ips = Fit(tp), nominal = System.Math.Abs(signedVoltage) / 1500;
-            MeasurePeakAndRise(p, ips, 0.9 * nominal, 1.1 * nominal, 2.0e-9, 10e-9, first);
+            double peakCurrent = Fit(peakTime);
+            double nominal = System.Math.Abs(signedVoltage) / 1500;
+            MeasurePeakAndRise(peakIndex, peakCurrent, 0.9 * nominal, 1.1 * nominal, 2.0e-9, 10e-9, first);
 
-            double decayEnd = Cross(ips / System.Math.E, p, +1);
-            DecayTimeStartDataPoint = Point(tp, ips);
-            DecayTimeEndDataPoint = Point(decayEnd, ips / System.Math.E);
-            DecayTimeValue = decayEnd - tp;
+            double decayEnd = Cross(peakCurrent / System.Math.E, peakIndex, +1);
+            DecayTimeStartDataPoint = Point(peakTime, peakCurrent);
+            DecayTimeEndDataPoint = Point(decayEnd, peakCurrent / System.Math.E);
+            DecayTimeValue = decayEnd - peakTime;
             DecayTimeAllowedMinimum = 130e-9;
             DecayTimeAllowedMaximum = 170e-9;
             DecayTimeIsPassing = Within(DecayTimeValue, DecayTimeAllowedMinimum, DecayTimeAllowedMaximum);
 
             // The samples furthest above (1) and below (2) the fit; their distances add up to the peak-to-peak ringing.
-            double[] residual = fitted.Select(i => A[i] - Fit(T[i])).ToArray();
-            int above = b == null ? -1 : fitted[System.Array.IndexOf(residual, residual.Max())];
-            int below = b == null ? -1 : fitted[System.Array.IndexOf(residual, residual.Min())];
-            Ring1PeakDataPoint = b == null ? new DataPoint(double.NaN, double.NaN) : new DataPoint(T[above], A[above]);
-            Ring2PeakDataPoint = b == null ? new DataPoint(double.NaN, double.NaN) : new DataPoint(T[below], A[below]);
-            TotalRingPercentValue = b == null ? double.NaN : (residual.Max() - residual.Min()) / ips;
+            double[] residual = fitted.Select(i => currents[i] - Fit(times[i])).ToArray();
+            int above = scaledCoefficients == null ? -1 : fitted[System.Array.IndexOf(residual, residual.Max())];
+            int below = scaledCoefficients == null ? -1 : fitted[System.Array.IndexOf(residual, residual.Min())];
+            Ring1PeakDataPoint = scaledCoefficients == null ? new DataPoint(double.NaN, double.NaN) : new DataPoint(times[above], currents[above]);
+            Ring2PeakDataPoint = scaledCoefficients == null ? new DataPoint(double.NaN, double.NaN) : new DataPoint(times[below], currents[below]);
+            TotalRingPercentValue = scaledCoefficients == null ? double.NaN : (residual.Max() - residual.Min()) / peakCurrent;
             TotalRingAllowedMaximum = 0.15;
             TotalRingIsPassing = Within(TotalRingPercentValue, double.NegativeInfinity, TotalRingAllowedMaximum);
         }

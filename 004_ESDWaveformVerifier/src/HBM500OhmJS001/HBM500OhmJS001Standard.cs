@@ -12,9 +12,9 @@ namespace ESDWaveformVerifier.HBM500OhmJS001
         public HBM500OhmJS001Standard(Waveform waveform, double signedVoltage)
             : base(waveform, signedVoltage)
         {
-            int m = ArgMax(0);
+            int peakIndex = ArgMax(0);
             double volts = System.Math.Abs(signedVoltage);
-            MeasurePeakAndRise(m, m < 0 ? double.NaN : A[m], 0.375e-3 * volts, 0.55e-3 * volts, 5e-9, 25e-9);
+            MeasurePeakAndRise(peakIndex, peakIndex < 0 ? double.NaN : currents[peakIndex], 0.375e-3 * volts, 0.55e-3 * volts, 5e-9, 25e-9);
         }
     }
 }

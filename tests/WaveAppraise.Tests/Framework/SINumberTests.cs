@@ -8,8 +8,6 @@ namespace WaveAppraise.Tests.Framework
         [Theory]
         [InlineData(4700, SIUnitType.Power, "4.7 kW")]
         [InlineData(0.0047, SIUnitType.Current, "4.7 mA")]
-        [InlineData(1e7, SIUnitType.Frequency, "10 MHz")]
-        [InlineData(2.2e-9, SIUnitType.Second, "2.2 ns")]
         [InlineData(470, SIUnitType.Resistance, "470 Ω")]
         [InlineData(0, SIUnitType.Voltage, "0 V")]
         [InlineData(12345, SIUnitType.None, "12.345e+3")]

@@ -13,7 +13,7 @@ namespace WaveAppraise.Tests.Import
 {
     public class ImportFormatTests : IDisposable
     {
-        private const string Summary = "<Summary><Date>2019-05-06T10:11:12</Date><SerialNumber>PP-123</SerialNumber><CurrentProbe>CT1</CurrentProbe><Attenuation>20</Attenuation><DUT>Short</DUT><PulseCount>2</PulseCount><Oscilloscope>DPO7254</Oscilloscope><OscilloscopeSerialNumber>SC-9</OscilloscopeSerialNumber></Summary>";
+        private const string Summary = "<Summary><Date>2019-05-06T10:11:12</Date><SerialNumber>PP-123</SerialNumber><CurrentProbe>CT1</CurrentProbe><Attenuation>20</Attenuation><DUT>Short</DUT><PulseCount>2</PulseCount><Oscilloscope>XS-400</Oscilloscope><OscilloscopeSerialNumber>SC-9</OscilloscopeSerialNumber></Summary>";
 
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ImportTests" + Guid.NewGuid())).FullName;
 
@@ -123,7 +123,7 @@ namespace WaveAppraise.Tests.Import
             collection.AddWaveforms(Enumerable.Range(1, 2).Select(n => new ImportedWaveform(new Waveform(Enumerable.Range(0, 20).Select(i => new Tuple<double, double>(i * 0.5, i * 0.25 * n)), AxisType.Voltage), "pulse" + n + ".csv")
             {
                 Type = WaveformType.HBM, DUT = DUTType.Resistor0Ohm, Voltage = 2000, CurrentProbe = CurrentProbeType.CT1, PulseNumber = n,
-                Date = new DateTime(2019, 5, 6, 10, 11, 12), OscilloscopeModel = "DPO7254",
+                Date = new DateTime(2019, 5, 6, 10, 11, 12), OscilloscopeModel = "XS-400",
             }).ToList());
             string path = Path.Combine(folder, "export.zip");
             WaveXMLExportScript.ExportWaveforms(new[] { collection }, path, true);

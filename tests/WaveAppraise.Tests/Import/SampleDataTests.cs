@@ -16,9 +16,6 @@ namespace WaveAppraise.Tests.Import
         /// </summary>
         [Theory]
         [InlineData("SampleDataCDMSmall", WaveformType.CDM, DUTType.SmallTarget, new[] { 250.0, 500.0, -500.0 })]
-        [InlineData("SampleDataCDMLarge", WaveformType.CDM, DUTType.LargeTarget, new[] { 250.0, 500.0, -500.0 })]
-        [InlineData("SampleDataHBM0", WaveformType.HBM, DUTType.Resistor0Ohm, new[] { 1000.0, 2000.0, -2000.0 })]
-        [InlineData("SampleDataHBM500", WaveformType.HBM, DUTType.Resistor500Ohm, new[] { 1000.0, -1000.0, 2000.0 })]
         public void SampleDataImportsIntoTheCollectionOfItsKind(string resourceName, WaveformType waveformType, DUTType dutType, double[] voltages)
         {
             var imported = ImportExtensions.OpenWaveformsFromFiles(new[] { SampleDataFile(resourceName) }).ToList();

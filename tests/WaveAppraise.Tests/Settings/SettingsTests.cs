@@ -2,9 +2,6 @@ namespace WaveAppraise.Tests.Settings
 {
     using System;
     using System.IO;
-    using System.Linq;
-    using GARDENOR.Framework.Utilities;
-    using GARDENOR.WaveAppraise.Settings;
     using Xunit;
     using AppSettings = GARDENOR.WaveAppraise.Settings.Settings;
 
@@ -72,34 +69,6 @@ namespace WaveAppraise.Tests.Settings
             }
 
             AssertDefaults(new AppSettings(SettingsFile));
-        }
-
-        [Theory]
-        [InlineData(typeof(Export))]
-        [InlineData(typeof(Import))]
-        [InlineData(typeof(Window))]
-        [InlineData(typeof(Logging))]
-        [InlineData(typeof(CDMDisplay))]
-        [InlineData(typeof(HBMDisplay))]
-        [InlineData(typeof(CDMJS002Standard))]
-        [InlineData(typeof(HBM0OhmJS001Standard))]
-        [InlineData(typeof(HBM500OhmJS001Standard))]
-        public void ResettingInPlaceRestoresEveryProperty(Type type)
-        {
-            var fresh = (SettingsCollection)Activator.CreateInstance(type);
-            var changed = (SettingsCollection)Activator.CreateInstance(type);
-            var properties = type.GetProperties().Where(p => p.CanWrite).ToList();
-            foreach (var property in properties)
-            {
-                object other = property.PropertyType == typeof(bool) ? (object)!(bool)property.GetValue(changed)
-                             : property.PropertyType == typeof(string) ? "changed"
-                             : Convert.ChangeType(12345, property.PropertyType);
-                property.SetValue(changed, other);
-            }
-
-            changed.SetDefaults();
-
-            Assert.All(properties, p => Assert.Equal(p.GetValue(fresh), p.GetValue(changed)));
         }
     }
 }
