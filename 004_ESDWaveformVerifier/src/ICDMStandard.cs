@@ -16,7 +16,7 @@ namespace ESDWaveformVerifier
         double FullWidthHalfMaxAllowedMaximum { get; }
         bool FullWidthHalfMaxIsPassing { get; }
 
-        /// <summary>Ip2, the first peak of opposite polarity after the main peak (0 when there is none), signed.</summary>
+        /// <summary>Ip2, the largest current of opposite polarity after the main peak (0 when there is none), signed.</summary>
         double UndershootValue { get; }
         DataPoint UndershootDataPoint { get; }
         /// <summary>The largest allowed Ip2 as a fraction of Ip, and as a signed current.</summary>

@@ -580,7 +580,6 @@ namespace GARDENOR.Framework.Units
                     return "percent";
                 case SIUnitType.None :
                 case SIUnitType.Dimensionless:
-                case SIUnitType.Ratio:
                     return "";
             }
 
@@ -617,7 +616,6 @@ namespace GARDENOR.Framework.Units
                     return "Hz";
                 case SIUnitType.None:
                 case SIUnitType.Dimensionless:
-                case SIUnitType.Ratio:
                     return "";
             }
 

@@ -2,7 +2,7 @@ namespace GARDENOR.Framework.Units
 {
     /// <summary>
     /// The unit a number is measured in. Ampere and Amps are other names for Current, Second for
-    /// Time and NoSIUnit for None.
+    /// Time, NoSIUnit for None and Ratio for Dimensionless.
     /// </summary>
     public enum SIUnitType
     {
@@ -23,10 +23,6 @@ namespace GARDENOR.Framework.Units
         /// </summary>
         Dimensionless,
         /// <summary>
-        /// A quotient of two like quantities, shown without a unit.
-        /// </summary>
-        Ratio,
-        /// <summary>
         /// A fraction already expressed in hundredths, shown as a percentage.
         /// </summary>
         MetricFraction,
@@ -34,6 +30,7 @@ namespace GARDENOR.Framework.Units
         NoSIUnit = None,
         Ampere = Current,
         Amps = Current,
-        Second = Time
+        Second = Time,
+        Ratio = Dimensionless
     }
 }

@@ -87,7 +87,8 @@ namespace GARDENOR.WaveAppraise.Import
 					double? voltage = voltageParser.ParseAbsoluteVoltage(fileName);
 					if (voltage.HasValue)
 					{
-						stagingWaveformVM.Voltage = voltage.Value;
+						// The name gives the magnitude; the sign is that of the waveform's largest excursion.
+						stagingWaveformVM.Voltage = stagingWaveformVM.ImportedWaveform.RawWaveform?.DataPoints.Aggregate(0.0, (m, p) => System.Math.Abs(p.Item2) > System.Math.Abs(m) ? p.Item2 : m) < 0 ? -voltage.Value : voltage.Value;
 					}
 				}
 				stagingWaveformVM.PropertyChanged += (sender, e) =>

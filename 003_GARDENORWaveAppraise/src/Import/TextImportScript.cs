@@ -79,7 +79,7 @@ namespace GARDENOR.WaveAppraise.Import
 
 		/// <summary>
 		/// The numbers of a line whose fields are separated by commas or tabs (a trailing separator is ignored), read with
-		/// the invariant culture; null when a field is not a number.
+		/// the invariant culture; null when a field is not a number or the line holds none.
 		/// </summary>
 		protected static double[] ParseNumbers(string line)
 		{
@@ -92,7 +92,7 @@ namespace GARDENOR.WaveAppraise.Import
 					return null;
 				}
 			}
-			return numbers;
+			return numbers.Length > 0 ? numbers : null;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace ESDWaveformVerifier.CDMJS002
     /// <summary>
     /// JS-002 field-induced CDM verification. Ip is the largest sample (the first peak); the rise time runs
     /// from 10 % to 90 % of Ip on the rising edge; the full width at half maximum is the width of the first
-    /// peak at 50 % of Ip; the undershoot Ip2 is the first peak of opposite polarity after the current crosses
+    /// peak at 50 % of Ip; the undershoot Ip2 is the lowest sample after the current first crosses
     /// zero (0 when it never does). Limits come from the verification table below by module (small or large
     /// target), oscilloscope class (1 GHz or high bandwidth) and, for Ip, the test condition |V|.
     /// </summary>
@@ -51,9 +51,9 @@ namespace ESDWaveformVerifier.CDMJS002
                 undershootIndex++;
             }
 
-            while (undershootIndex >= 0 && undershootIndex + 1 < currents.Length && currents[undershootIndex + 1] < currents[undershootIndex])
+            for (int index = undershootIndex; undershootIndex >= 0 && index < currents.Length; index++)
             {
-                undershootIndex++;
+                undershootIndex = currents[index] < currents[undershootIndex] ? index : undershootIndex;
             }
 
             bool undershoot = undershootIndex >= 0 && undershootIndex < currents.Length;

@@ -2,11 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using GARDENOR.Framework.Calculation;
 using GARDENOR.Math.DataTypes;
 using GARDENOR.Math.Pipelined;
+using GARDENOR.WaveAppraise.Calculation;
 using GARDENOR.WaveAppraise.Calculation.CDMJS002;
 using GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001;
 using GARDENOR.WaveAppraise.Calculation.HBM500OhmJS001;
+using GARDENOR.WaveAppraise.Import;
+using GARDENOR.WaveAppraise.Model;
+using WaveAppraise.Tests.Import;
 using WaveAppraise.Tests.Verifier;
 using Xunit;
 
@@ -83,6 +90,52 @@ namespace WaveAppraise.Tests.Calculation
             Assert.All(new[] { "PeakCurrent", "RiseTime", "FullWidthHalfMax", "Undershoot" }, m => Assert.True((bool)results["CDMJS002" + m + "IsPassing"]));
             Assert.True((double)results["CDMJS002UndershootValue"] > 0);
             Assert.True(((DataPoint)results["CDMJS002FullWidthHalfMaxStartDataPoint"]).Y < 0);
+        }
+
+        /// <summary>
+        /// A manager's own pipeline in a Framework CalculationManager, fed the first pulse of the program's sample data.
+        /// The manager's constructor and GenerateImportedWaveformInitialInputs need WPF, so the manager is made without
+        /// its constructor and the inputs its pipeline reads are written here under that method's keys, with the
+        /// default settings.
+        /// </summary>
+        [Theory]
+        [InlineData("SampleDataHBM0", typeof(HBM0OhmJS001CalculationManager), "Ips Value Output", 0.6711, new object[] { "Peak Current Derivation Offset Time", 40e-9,
+            "Compensate For Noise", true, "Compensate For Noise Cutoff Time", -2e-9, "Find Double Peak", false, "Double Peak Percent Increase", 10.0, "Double Peak Lower Percent Cutoff", 50.0 })]
+        [InlineData("SampleDataHBM500", typeof(HBM500OhmJS001CalculationManager), "Ips Value Output", 0.4848, new object[0])]
+        [InlineData("SampleDataCDMSmall", typeof(CDMJS002CalculationManager), "Peak Current Value Output", 2.8685, new object[] { "Oscilloscope High-Bandwidth Megahertz Threshold", 6000.0 })]
+        public void ManagersOwnPipelineAppraisesASamplePulse(string sampleData, Type managerType, string measured, double value, object[] settings)
+        {
+            var waveform = ImportExtensions.OpenWaveformsFromFiles(new[] { SampleDataTests.SampleDataFile(sampleData) }).First().Item1;
+            var raw = new ExpandoObject();
+            var inputs = (IDictionary<string, object>)raw;
+            foreach (var input in new Dictionary<string, object>
+            {
+                ["Raw Waveform"] = waveform.RawWaveform, ["Signed Voltage"] = waveform.Voltage, ["Additional Attenuation"] = waveform.Attenuation,
+                ["Current Probe Type"] = waveform.CurrentProbe.ToString(), ["Zero Offset Cutoff Time"] = 0.0,
+                ["Oscilloscope Bandwidth Megahertz"] = waveform.OscilloscopeBandwidthMegahertz, ["Is Large Target"] = waveform.DUT == DUTType.LargeTarget,
+            })
+            {
+                inputs.Add(input);
+            }
+
+            for (int i = 0; i < settings.Length; i += 2)
+            {
+                inputs[(string)settings[i]] = settings[i + 1];
+            }
+
+            var manager = (WaveAppraiseCalculationManager)FormatterServices.GetUninitializedObject(managerType);
+            var pipeline = new CalculationManager();
+            foreach (Element element in (IEnumerable<Element>)typeof(WaveAppraiseCalculationManager).GetMethod("GeneratePipelineElements", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null))
+            {
+                pipeline.AddElement(element);
+            }
+
+            var cache = new ExpandoObject();
+            pipeline.ExecutePipelineUsingRawDataThenCache(raw, cache, 0, 0);
+            var outputs = cache.ToDictionary(kvp => kvp.Key.Replace("[0]", string.Empty), kvp => kvp.Value);
+
+            Assert.Equal(Tuple.Create(true, string.Empty), manager.IsPassing(outputs));
+            Assert.Equal(value, (double)outputs[measured], 4);
         }
     }
 }

@@ -148,7 +148,7 @@ namespace WaveAppraise.Tests.Import
         [InlineData("DUT1_500V_.csv", "Time,Value\n")]
         [InlineData("trace.txt", "0,1\n1,1\n2,1\n3,1\n4,1\n5,1\n6,1\n7,1\n8,1\n9,1")]
         [InlineData("rigol.csv", "X,CH1,Start,Increment,\nSequence,Volt,start,increment\n0,1,\n1,2,")]
-        [InlineData("range.txt", "Start,0\n1\n2\n3")]
+        [InlineData("range.txt", "Comment,\nStart,0\n1\n2\n3")]
         [InlineData("scimitar.xml", "<Scimitar><Waveform>")]
         public void MalformedFileGivesOneRecordWithAnException(string name, string content)
         {

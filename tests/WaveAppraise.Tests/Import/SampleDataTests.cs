@@ -30,7 +30,7 @@ namespace WaveAppraise.Tests.Import
         /// <summary>
         /// Writes the archive that the program embeds under the given name to a file, as MainVM does before importing it.
         /// </summary>
-        private static string SampleDataFile(string resourceName)
+        internal static string SampleDataFile(string resourceName)
         {
             var resources = new ResourceManager("GARDENOR.WaveAppraise.Properties.Resources", typeof(ImportExtensions).Assembly);
             string path = Path.Combine(Path.GetTempPath(), resourceName + ".zip");

@@ -46,5 +46,18 @@ namespace WaveAppraise.Tests.Import
             staging.CloseAllStagingWaveformVMsCommand.Execute(null);
             Assert.Empty(staging.StagingWaveformVMs);
         }
+
+        [Fact]
+        public void StagedNegativePulseGetsTheVoltageFromItsNameWithTheSignOfItsLargestExcursion()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "neg2000_" + Path.GetRandomFileName() + ".txt");
+            File.WriteAllText(path, string.Join("\n", Enumerable.Range(0, 12).Select(i => i + "e-10," + (i == 3 ? "0.4" : i == 5 ? "-2" : "0"))));
+            var staging = new StagingManagerVM(new GARDENOR.WaveAppraise.Settings.Import(), new GARDENOR.WaveAppraise.Settings.ImportDefaults());
+
+            staging.OpenWaveformsFromFiles(new[] { path });
+            File.Delete(path);
+
+            Assert.Equal(-2000, staging.StagingWaveformVMs.Single().Voltage);
+        }
     }
 }

@@ -121,6 +121,18 @@ namespace WaveAppraise.Tests.Verifier
                 new[] { cdm.PeakCurrentIsPassing, cdm.RiseTimeIsPassing, cdm.FullWidthHalfMaxIsPassing, cdm.UndershootIsPassing });
         }
 
+        [Fact]
+        public void CDM_UndershootOfANoisyPulseIsItsLowestSampleAfterTheZeroCrossing()
+        {
+            // Large target at -500 V: Ip 9.6 A, then an undershoot of 0.62 Ip (limit 0.5) under 1 % rms noise.
+            var noise = new Random(1);
+            var cdm = new CDMJS002Standard(Sampled(t => (t < 0 ? 0 : -9.6 * System.Math.Exp(-t / 2.09e-9) * System.Math.Sin(System.Math.PI * t / 1e-9))
+                + 0.096 * System.Math.Sqrt(3) * (2 * noise.NextDouble() - 1), -1e-9, 5e-9, 0.01e-9), -500, true, false);
+
+            Assert.Equal(0.62, cdm.UndershootValue / -cdm.PeakCurrentValue, 1);
+            Assert.False(cdm.UndershootIsPassing);
+        }
+
         [Theory]
         [InlineData(0, false)]
         [InlineData(2, false)]

@@ -583,13 +583,19 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
                 AbsoluteIpsPolynomialKey);
             elementList.Add(ipsPolynomialAbsoluteElement);
 
-            // The right end of the ring lines is the absolute peak time plus the configured
+            // The lines start at the time of the Ips point, where the verifier's fit window starts.
+            var ipsTimeElement = new DataPointXValue();
+            ipsTimeElement.Output.Binding = "Ips Time";
+            ipsTimeElement.FindInput("point").Binding = IpsDataPointKey;
+            elementList.Add(ipsTimeElement);
+
+            // The right end of the ring lines is the Ips time plus the configured
             // derivation offset. For example, a peak at 8 ns with a 2 ns offset gives 10 ns.
             // PeakCurrentDerivationOffsetTimeKey is the same key fed in as an initial input, so
             // both sides must keep the identical string.
             var edo = new Add();
             edo.Output.Binding = IpsPlusDerivationOffsetTimeKey;
-            edo.FindInput("addend1").Binding = "Current Through DUT Absolute Max Time";
+            edo.FindInput("addend1").Binding = ipsTimeElement.Output.Binding;
             edo.FindInput("addend2").Binding = PeakCurrentDerivationOffsetTimeKey;
             elementList.Add(edo);
 
@@ -681,7 +687,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
             // so they stay parallel on the chart.
             var ipsLSFitValueElement = new EvaluateFifthDegreePolynomial();
             ipsLSFitValueElement.Output.Binding = "Ips Time Least Squares Fit Value";
-            ipsLSFitValueElement.FindInput("value").Binding = "Current Through DUT Absolute Max Time";
+            ipsLSFitValueElement.FindInput("value").Binding = ipsTimeElement.Output.Binding;
             // AbsoluteIpsPolynomialKey is the binding given to ipsPolynomialAbsoluteElement, so
             // this names the same polynomial the ring elements read through that element.
             ipsLSFitValueElement.FindInput("fifthDegreePolynomial").Binding = AbsoluteIpsPolynomialKey;
@@ -689,7 +695,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var ipsDataPointAbsoluteElement = new CreateDataPoint();
             ipsDataPointAbsoluteElement.Output.Binding = "Ips Least Squares Fit DataPoint Absolute";
-            ipsDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Current Through DUT Absolute Max Time";
+            ipsDataPointAbsoluteElement.FindInput("abscissaValue").Binding = ipsTimeElement.Output.Binding;
             ipsDataPointAbsoluteElement.FindInput("ordinateValue").Binding = ipsLSFitValueElement.Output.Binding;
             elementList.Add(ipsDataPointAbsoluteElement);
 
@@ -749,7 +755,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var positiveRingIpsTimeDataPointAbsoluteElement = new CreateDataPoint();
             positiveRingIpsTimeDataPointAbsoluteElement.Output.Binding = "Ips Time Positive Ring DataPoint Absolute";
-            positiveRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Current Through DUT Absolute Max Time";
+            positiveRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = ipsTimeElement.Output.Binding;
             positiveRingIpsTimeDataPointAbsoluteElement.FindInput("ordinateValue").Binding = positiveRingIpsTimeElement.Output.Binding;
             elementList.Add(positiveRingIpsTimeDataPointAbsoluteElement);
 
@@ -798,7 +804,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var negativeRingIpsTimeDataPointAbsoluteElement = new CreateDataPoint();
             negativeRingIpsTimeDataPointAbsoluteElement.Output.Binding = "Ips Time Negative Ring DataPoint Absolute";
-            negativeRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = "Current Through DUT Absolute Max Time";
+            negativeRingIpsTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = ipsTimeElement.Output.Binding;
             negativeRingIpsTimeDataPointAbsoluteElement.FindInput("ordinateValue").Binding = negativeRingIpsTimeElement.Output.Binding;
             elementList.Add(negativeRingIpsTimeDataPointAbsoluteElement);
 
