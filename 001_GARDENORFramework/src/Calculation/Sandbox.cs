@@ -427,7 +427,10 @@ namespace GARDENOR.Framework.Calculation
 						newInputList.Add(new SandboxInputData(iivm, this));
 
 					if ( existingSandboxRawDataInput != null )
+						{
+						existingSandboxRawDataInput.InitialInputVM = iivm;
 						newInputList.Add(existingSandboxRawDataInput);
+						}
 					}
 				}
 

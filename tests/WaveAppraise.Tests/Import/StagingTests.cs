@@ -23,7 +23,7 @@ namespace WaveAppraise.Tests.Import
         [Fact]
         public void StagedTextWaveformTakesItsVoltageFromTheNameAndIsReadyOnceDescribed()
         {
-            string path = Path.Combine(Path.GetTempPath(), "2kV_" + Path.GetRandomFileName() + ".txt");
+            string path = Path.Combine(Path.GetTempPath(), "2kV_staging.txt");
             File.WriteAllText(path, string.Join("\n", Enumerable.Range(0, 12).Select(i => i + "e-10,0.5")));
             var staging = new StagingManagerVM(new GARDENOR.WaveAppraise.Settings.Import(), new GARDENOR.WaveAppraise.Settings.ImportDefaults());
             int readyChanges = 0;
@@ -50,7 +50,7 @@ namespace WaveAppraise.Tests.Import
         [Fact]
         public void StagedNegativePulseGetsTheVoltageFromItsNameWithTheSignOfItsLargestExcursion()
         {
-            string path = Path.Combine(Path.GetTempPath(), "neg2000_" + Path.GetRandomFileName() + ".txt");
+            string path = Path.Combine(Path.GetTempPath(), "neg2000_staging.txt");
             File.WriteAllText(path, string.Join("\n", Enumerable.Range(0, 12).Select(i => i + "e-10," + (i == 3 ? "0.4" : i == 5 ? "-2" : "0"))));
             var staging = new StagingManagerVM(new GARDENOR.WaveAppraise.Settings.Import(), new GARDENOR.WaveAppraise.Settings.ImportDefaults());
 

@@ -21,7 +21,7 @@ namespace GARDENOR.Framework.Calculation.Designer
             this.sandbox = sandbox;
         }
 
-        public InitialInputVM InitialInputVM { get; private set; }
+        public InitialInputVM InitialInputVM { get; internal set; }
 
         /// <summary>
         /// The typed value of an input that is not a waveform.
