@@ -234,7 +234,7 @@ namespace GARDENOR.Math.Pipelined
 
                 if (allParamsExisted)
                 {
-                    (eo as ICollection<KeyValuePair<string, object>>).Add(new KeyValuePair<string, object>(returnSite, function.Invoke(toBind, paramsToInvoke.ToArray())));
+                    (eo as IDictionary<string, object>)[returnSite] = function.Invoke(toBind, paramsToInvoke.ToArray());
                 }
 
                 if (!allParamsExisted)

@@ -42,6 +42,15 @@ namespace WaveAppraise.Tests.Math
         }
 
         [Fact]
+        public void AnElementOverwritesAValueTheBagAlreadyHolds()
+        {
+            var result = Run(new Dictionary<string, object> { ["A"] = 1.0, ["Sum"] = 5.0 },
+                new Add().Bind("Sum", "A", "A"));
+
+            Assert.Equal(2.0, (double)result["Sum"]);
+        }
+
+        [Fact]
         public void ComposeRefusesAnEmptyPipeline()
         {
             Assert.Throws<InvalidOperationException>(() => ElementPipeline.Compose(new Element[0]));

@@ -126,6 +126,18 @@ namespace WaveAppraise.Tests.Math
         }
 
         [Fact]
+        public void RiseTimeAndDecayHBMAreZeroWhenTheirCrossingIsNotInTheRecord()
+        {
+            // Rises to 50 of an ips of 100, and stays above 1/e of it to the end of the record.
+            var wave = Wave(t => t < 10 ? 0 : 50, 0, 100, 1);
+            var result = Run(new Dictionary<string, object> { ["W"] = wave, ["Ip"] = 100.0, ["Tmax"] = 10.0 },
+                new RiseTime().Bind("Rise", "W", "Ip"),
+                new DecayHBM().Bind("Decay", "W", "Ip", "Tmax"));
+            Assert.Equal(0.0, (double)result["Rise"]);
+            Assert.Equal(0.0, (double)result["Decay"]);
+        }
+
+        [Fact]
         public void AverageAroundTimeUsesASymmetricWindow()
         {
             var result = Run(new Dictionary<string, object> { ["W"] = Wave(t => t, 0, 20, 1), ["T"] = 10.0, ["N"] = 2 },

@@ -34,7 +34,11 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
 
             flag = false;
 
-            // If no sample after timeMax drops below the target, the index here is −1.
+            // Returns 0 when no sample after timeMax drops below the target.
+            if (thresholdPosition == 0)
+            {
+                return 0.0;
+            }
             StartPoints.Add(input.DataPoints.ElementAt(thresholdPosition - 1));
 
             // Linear interpolation between the sample before the drop and the sample after it,

@@ -68,8 +68,11 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
 
             flag = false;
 
-            // Unlike the 10% step, nothing here checks that a 90% crossing exists; if none does,
-            // the index is −1.
+            // Returns 0 when no sample rises above 90%, as for the 10% step.
+            if (thresholdPosition == 0)
+            {
+                return 0.0;
+            }
             finalStartPoints.Add(input.DataPoints.ElementAt(thresholdPosition - 1));
 
             // Interpolates from the earlier sample (index 1) toward the later one (index 0) to get
