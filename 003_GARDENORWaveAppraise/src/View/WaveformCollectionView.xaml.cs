@@ -55,7 +55,7 @@ namespace GARDENOR.WaveAppraise.View
                         {
                             if (DataContext != null && DataContext is WaveformCollectionVM)
                             {
-                                if ((DataContext as WaveformCollectionVM).SelectedSection == item.DataContext)
+                                if ((DataContext as WaveformCollectionVM).SelectedSection != item.DataContext)
                                 {
                                     (DataContext as WaveformCollectionVM).SelectedSection = item.DataContext as SectionBaseVM;
                                 }

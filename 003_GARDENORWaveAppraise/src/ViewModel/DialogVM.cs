@@ -137,10 +137,10 @@ namespace GARDENOR.WaveAppraise.ViewModel
         protected void CloseCommand(DialogResult result)
         {
             Logger.Info("Closing the Dialog with the result " + result);
-            // RequestClose fires before Result is set and before the callbacks run, so close
-            // handlers still see the previous Result.
-            RequestClose?.Invoke(this, EventArgs.Empty);
+            // Result is set before RequestClose fires, so close handlers see the chosen result;
+            // the callbacks run after the close.
             Result = result;
+            RequestClose?.Invoke(this, EventArgs.Empty);
 
             // Callbacks run in the order they were registered, each with the final result and this
             // dialog.

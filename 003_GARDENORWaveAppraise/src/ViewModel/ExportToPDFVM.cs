@@ -201,7 +201,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 						var progressVM = new InProgressDialogVM("Exporting To PDF...", "Exporting waveforms to PDF, please wait.  (The screen will temporarily switch to each waveform during this process)", new List<Action<DialogResult, DialogVM>>());
 
 						ShowDialogVM(progressVM);
-						// Errors are logged and not rethrown. The finally block closes the
+						// Errors are logged and shown to the user. The finally block closes the
 						// progress dialog on success and failure alike.
 						try
 						{
@@ -210,6 +210,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 						catch(Exception e)
 						{
 							Logger.Error("An unexpected error occurred while exporting to PDF", e);
+							System.Windows.MessageBox.Show("The PDF export failed: " + e.Message, "Export Failed", System.Windows.MessageBoxButton.OK);
 						}
 						finally
 						{

@@ -86,9 +86,10 @@ namespace GARDENOR.WaveAppraise.ViewModel
                 }
                 catch (Exception e)
                 {
-                    // Errors are only logged, and the user gets no message; the last save
-                    // directory is left unchanged when this happens.
+                    // Errors are logged and shown to the user; the last save directory is left
+                    // unchanged when this happens.
                     Logger.Error("An unexpected error occurred while exporting to XML", e);
+                    System.Windows.MessageBox.Show("The XML export failed: " + e.Message, "Export Failed", System.Windows.MessageBoxButton.OK);
                 }
                 finally
                 {

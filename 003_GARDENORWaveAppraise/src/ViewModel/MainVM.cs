@@ -579,7 +579,7 @@ namespace GARDENOR.WaveAppraise.ViewModel {
                                                   // FirstOrDefault returns null when no log is named
                                                   // "Application", and the next line then reads
                                                   // Entries from it. Any exception this raises is
-                                                  // caught and logged below.
+                                                  // caught below, logged and shown to the user.
                                                   EventLog eventLog = EventLog.GetEventLogs().FirstOrDefault(l => l.Log.Equals("Application"));
                                                   // Only Error entries are collected, newest first, so
                                                   // the most recent failures appear at the top of the
@@ -639,6 +639,7 @@ namespace GARDENOR.WaveAppraise.ViewModel {
                                           catch (Exception ex)
                                           {
                                               Logger.Error("An unexpected error occured while saving the error report.", ex);
+                                              DispatcherHelper.CheckBeginInvokeOnUI(() => MessageBox.Show("The error report could not be saved: " + ex.Message, "Error Report Failed", MessageBoxButton.OK));
                                           }
                                           finally
                                           {

@@ -117,13 +117,15 @@ namespace GARDENOR.WaveAppraise.ViewModel
 
         internal void HandleWaveformPagesWereRemoved(WaveformSetVM waveformSetVM)
         {
-            // If any set became empty and was removed, RemoveWaveformSets has already re-synced
-            // and reselected, so the current selection only needs a refresh when nothing was
-            // removed.
+            // If any set became empty and was removed, RemoveWaveformSets has already re-synced,
+            // reselected and recounted, so the selection, the set's outcome and the pass/fail
+            // counts only need a refresh when nothing was removed.
             if (RemoveEmptyWaveformSets() == 0)
             {
                 ShowSectionOnCalculationManager(SelectedSection);
                 waveformSetVM.UpdateStandardsOutcomes(waveAppraiseCalculationManager);
+                WaveformSetPassedCount = waveformSetVMs.Count(wsvm => wsvm.IsPassing.HasValue && wsvm.IsPassing.Value);
+                WaveformSetFailedCount = waveformSetVMs.Count(wsvm => wsvm.IsPassing.HasValue && !wsvm.IsPassing.Value);
             }
         }
 
