@@ -71,9 +71,9 @@ namespace GARDENOR.WaveAppraise.Export
 			}
 			catch (Exception ex)
 			{
-				// Any failure while writing the zip is logged and swallowed, so the caller gets no
-				// sign that the export failed.
+				// Any failure while writing the zip is logged and passed on to the caller.
 				Logger.Error("An unexpected exception occurred while exporting to XML", ex);
+				throw;
 			}
 			finally
 			{

@@ -21,9 +21,8 @@ namespace GARDENOR.WaveAppraise.Import
 		/// </summary>
 		public IEnumerable<ImportedWaveform> Waveforms
 		{
-			// The import runs lazily on first access. If ImportImplementation throws, waveforms
-			// stays null and this line throws NullReferenceException, and every later access
-			// retries the import.
+			// The import runs lazily on first access. If ImportImplementation throws, the
+			// waveforms hold one record that carries the exception.
 			get
 			{
 				if (waveforms == null)
@@ -45,8 +44,8 @@ namespace GARDENOR.WaveAppraise.Import
 		}
 
 		/// <summary>
-		/// Exceptions are logged and swallowed here, so a failed import leaves the previous list,
-		/// or null, in place.
+		/// Exceptions are logged, and a failed import gives one record that carries the exception,
+		/// as the import scripts record a failure of the whole source.
 		/// </summary>
 		public void Import()
 		{
@@ -57,6 +56,7 @@ namespace GARDENOR.WaveAppraise.Import
 			catch (Exception e)
 			{
 				Logger.Error("An unexpected exception occurred while attempting to import the Waveforms", e);
+				waveforms = new List<ImportedWaveform> { new ImportedWaveform(e, ImportScriptDataProvider.URI, null) };
 			}
 		}
 	}

@@ -3,6 +3,7 @@ using GARDENOR.Math.DataTypes;
 using GARDENOR.WaveAppraise.Model;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -62,12 +63,12 @@ namespace GARDENOR.WaveAppraise.Import
 						if (splitLine.Count() == 2)
 						{
 							double xValue;
-							// double.TryParse uses the current culture, so the decimal separator
-							// follows the machine settings.
-							if (double.TryParse(splitLine[0], out xValue))
+							// Read with the invariant culture, so the decimal separator is a point
+							// on any machine.
+							if (double.TryParse(splitLine[0], NumberStyles.Float, CultureInfo.InvariantCulture, out xValue))
 							{
 								double yValue;
-								if (double.TryParse(splitLine[1], out yValue))
+								if (double.TryParse(splitLine[1], NumberStyles.Float, CultureInfo.InvariantCulture, out yValue))
 								{
 									newDataPoints.Add(new Tuple<double, double>(xValue, yValue));
 								}

@@ -332,7 +332,7 @@ namespace GARDENOR.WaveAppraise.Import
                         // present but malformed value still throws and invalidates the whole
                         // summary.
                         if (importableNodes.ContainsKey("Attenuation"))
-                            this.Attenuation = double.Parse(importableNodes["Attenuation"].InnerText);
+                            this.Attenuation = double.Parse(importableNodes["Attenuation"].InnerText, CultureInfo.InvariantCulture);
 
                         if (importableNodes.ContainsKey("OscilloscopeBandwidthMegahertz"))
                             this.OscilloscopeBandwidthMegahertz = int.Parse(importableNodes["OscilloscopeBandwidthMegahertz"].InnerText);
@@ -405,9 +405,9 @@ namespace GARDENOR.WaveAppraise.Import
                 dutTypeToken = split[2];
                 currentProbeToken = split[3];
 
-                // The token named for the target actually holds the voltage. Double.Parse uses the
-                // current culture, unlike the CSV reader, which is pinned to en-US.
-                voltage = Double.Parse(dutTypeToken);
+                // The token named for the target actually holds the voltage. It is read with the
+                // invariant culture, so a decimal point parses the same as in the CSV data.
+                voltage = Double.Parse(dutTypeToken, CultureInfo.InvariantCulture);
 
                 if (currentProbeToken.Equals("CT1", StringComparison.InvariantCultureIgnoreCase))
                 {

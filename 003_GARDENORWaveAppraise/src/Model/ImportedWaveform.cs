@@ -126,7 +126,7 @@ namespace GARDENOR.WaveAppraise.Model
       // negative or undefined sample interval.
       if (samplingRateGigasamples <= 0 || double.IsNaN(samplingRateGigasamples) || double.IsInfinity(samplingRateGigasamples))
       {
-        throw new ArgumentOutOfRangeException("The sampling rate must be greater than 0, and not infinity or NaN");
+        throw new ArgumentOutOfRangeException(nameof(samplingRateGigasamples), "The sampling rate must be greater than 0, and not infinity or NaN");
       }
 
       List<Tuple<double, double>> newDataPoints = new List<Tuple<double, double>>();

@@ -34,13 +34,13 @@ namespace GARDENOR.WaveAppraise.Model
       return waveformSets.Remove(waveformSet);
     }
     /// <summary>
-    /// Waveforms that carry an exception, have a different type or DUT, or already sit in any set
-    /// are skipped.
+    /// Waveforms that carry an exception, have a different type or DUT, have a voltage that cannot
+    /// form a set (0, NaN or infinity), or already sit in any set are skipped.
     /// </summary>
     public void AddWaveforms(IEnumerable<ImportedWaveform> waveforms)
     {
       // get a list of all waveforms that are not already in the collection, and have the appropriate waveform and dut types
-      IEnumerable<ImportedWaveform> waveformsToAdd = waveforms.Where(w => w.Type == this.WaveformType && w.DUT == this.DUTType && w.Exception == null && !WaveformSets.Any(iws => iws.IndividualWaveforms.Contains(w))).Distinct();
+      IEnumerable<ImportedWaveform> waveformsToAdd = waveforms.Where(w => w.Type == this.WaveformType && w.DUT == this.DUTType && w.Exception == null && w.Voltage != 0 && !double.IsNaN(w.Voltage) && !double.IsInfinity(w.Voltage) && !WaveformSets.Any(iws => iws.IndividualWaveforms.Contains(w))).Distinct();
 
       // get a list of all different voltages that will be added
       Dictionary<double, List<ImportedWaveform>> voltageToWaveformLists = new Dictionary<double, List<ImportedWaveform>>();
@@ -63,8 +63,6 @@ namespace GARDENOR.WaveAppraise.Model
         ImportedWaveformSet waveformSet = waveformSets.FirstOrDefault(ws => ws.WaveformType == this.WaveformType && ws.DUTType == this.DUTType && ws.Voltage == kvp.Key);
         if (waveformSet == null)
         {
-          // The set constructor throws for a voltage of 0, NaN or infinity, and that exception
-          // leaves this method.
           waveformSet = new ImportedWaveformSet(this.WaveformType, this.DUTType, kvp.Key);
           waveformSets.Add(waveformSet);
         }

@@ -16,19 +16,19 @@ namespace GARDENOR.WaveAppraise.Model
 
         public static ImportedWaveform AverageImportedWaveforms(this IEnumerable<ImportedWaveform> individualWaveforms)
         {
-            // Proceeds only if at least one waveform imported without an exception. A null entry
-            // still reaches the loop below and the most-common lookups, which read its properties
-            // directly.
+            // Proceeds only if at least one waveform imported without an exception. Null entries
+            // are skipped.
             if (individualWaveforms != null && individualWaveforms.Any(iw => iw != null && iw.Exception == null))
             {
-                // The most common attenuation and probe are counted over every waveform, including
-                // those that failed to import, so a failed file can tip the choice.
-                var attenuationFrequency = FindMostCommonAttenuatorValue(individualWaveforms);
-                var currentProbeType = FindMostCommonCurrentProbeType(individualWaveforms);
+                // The most common attenuation and probe are counted over the waveforms that
+                // imported, so a failed file cannot tip the choice.
+                var importedWaveforms = individualWaveforms.Where(iw => iw != null && iw.Exception == null).ToList();
+                var attenuationFrequency = FindMostCommonAttenuatorValue(importedWaveforms);
+                var currentProbeType = FindMostCommonCurrentProbeType(importedWaveforms);
                 var processedWaveforms = new List<ImportedWaveform>();
                 foreach (var individualWaveform in individualWaveforms)
                 {
-                    if (individualWaveform.Exception == null)
+                    if (individualWaveform != null && individualWaveform.Exception == null)
                     {
                         // Waveforms already at the target attenuation and probe are added as they
                         // are, without being copied or rescaled.
@@ -168,8 +168,6 @@ namespace GARDENOR.WaveAppraise.Model
                     return averageImportedWaveform;
                 }
 
-                // Can be reached when the waveforms without an exception are null entries that the
-                // loop skipped.
                 Logger.Warn("There should have been at least one individual waveform to average, but there were 0.");
                 return null;
             }

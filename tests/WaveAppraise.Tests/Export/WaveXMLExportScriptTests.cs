@@ -101,6 +101,9 @@ namespace WaveAppraise.Tests.Export
                 Assert.Equal("00000000", processed.Attribute("Index").Value);
                 Assert.Equal("Current", processed.Element("YAxisType").Value);
                 Assert.Equal(new[] { "0.000000001", "-0.25" }, processed.Descendants("DataPoint").First().Elements().Select(e => e.Value));
+
+                // A failure to write the archive reaches the caller.
+                Assert.ThrowsAny<IOException>(() => WaveXMLExportScript.ExportWaveforms(new[] { Computed(WaveformType.CDM, DUTType.SmallTarget, "CDM JS-002", CDMResults, true) }, Path.Combine(path + "-missing", "export.zip"), true));
             }
             finally
             {

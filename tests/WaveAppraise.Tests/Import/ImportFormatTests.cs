@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GARDENOR.Math.DataTypes;
 using GARDENOR.WaveAppraise.Export;
 using GARDENOR.WaveAppraise.Import;
@@ -13,7 +15,7 @@ namespace WaveAppraise.Tests.Import
 {
     public class ImportFormatTests : IDisposable
     {
-        private const string Summary = "<Summary><Date>2019-05-06T10:11:12</Date><SerialNumber>PP-123</SerialNumber><CurrentProbe>CT1</CurrentProbe><Attenuation>20</Attenuation><DUT>Short</DUT><PulseCount>2</PulseCount><Oscilloscope>XS-400</Oscilloscope><OscilloscopeSerialNumber>SC-9</OscilloscopeSerialNumber></Summary>";
+        private const string Summary = "<Summary><Date>2019-05-06T10:11:12</Date><SerialNumber>PP-123</SerialNumber><CurrentProbe>CT1</CurrentProbe><Attenuation>20.5</Attenuation><DUT>Short</DUT><PulseCount>2</PulseCount><Oscilloscope>XS-400</Oscilloscope><OscilloscopeSerialNumber>SC-9</OscilloscopeSerialNumber></Summary>";
 
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ImportTests" + Guid.NewGuid())).FullName;
 
@@ -23,7 +25,10 @@ namespace WaveAppraise.Tests.Import
 
         private List<Tuple<ImportedWaveform, bool>> Open(string name, string content)
         {
-            File.WriteAllText(Path.Combine(folder, name), content);
+            if (content != null)
+            {
+                File.WriteAllText(Path.Combine(folder, name), content);
+            }
             return ImportExtensions.OpenWaveformsFromFiles(new[] { Path.Combine(folder, name) }).ToList();
         }
 
@@ -40,10 +45,29 @@ namespace WaveAppraise.Tests.Import
             return ImportExtensions.OpenWaveformsFromFiles(new[] { Path.Combine(folder, name) }).ToList();
         }
 
-        [Fact]
-        public void JalneTorCsvGivesANegativeCDMSmallTargetWaveformFromItsName()
+        /// <summary>
+        /// Reads with the given culture as the current one.
+        /// </summary>
+        private static T InCulture<T>(string culture, Func<T> read)
         {
-            var imported = Open("DUT1_pin3_500V_negative.csv", "Time,Value\n" + Lines(20, i => i + "e-10,0.0" + i) + "\n1,2,3").Single();
+            var current = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
+            try
+            {
+                return read();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = current;
+            }
+        }
+
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void JalneTorCsvGivesANegativeCDMSmallTargetWaveformFromItsName(string culture)
+        {
+            var imported = InCulture(culture, () => Open("DUT1_pin3_500V_negative.csv", "Time,Value\n" + Lines(20, i => i + "e-10,0.0" + i) + "\n1,2,3")).Single();
 
             Assert.False(imported.Item2);
             Assert.Equal(-500, imported.Item1.Voltage);
@@ -52,14 +76,17 @@ namespace WaveAppraise.Tests.Import
             Assert.Equal(CurrentProbeType.CDM, imported.Item1.CurrentProbe);
             Assert.Equal(AxisType.Voltage, imported.Item1.RawWaveform.Item2AxisType);
             Assert.Equal(20, imported.Item1.RawWaveform.DataPoints.Count());
+            Assert.Equal(new Tuple<double, double>(3e-10, 0.03), imported.Item1.RawWaveform.DataPoints.ElementAt(3));
         }
 
-        [Fact]
-        public void MaestroVerificationZipGivesOneDescribedWaveformPerPulseCsv()
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void MaestroVerificationZipGivesOneDescribedWaveformPerPulseCsv(string culture)
         {
             string pulse = Lines(15, i => i + "e-09," + i * 0.1);
-            var imported = OpenZip("maestro.zip", "summary.xml", Summary, "HBM_Short_2000_CT1_1.csv", pulse, "HBM_Short_2000_CT1_2.csv", pulse,
-                "HBM_Short_2000_CT1_Avg.csv", pulse, "log.txt", "log");
+            var imported = InCulture(culture, () => OpenZip("maestro.zip", "summary.xml", Summary, "HBM_Short_2000.5_CT1_1.csv", pulse, "HBM_Short_2000.5_CT1_2.csv", pulse,
+                "HBM_Short_2000.5_CT1_Avg.csv", pulse, "log.txt", "log"));
 
             Assert.Equal(new[] { 1, 2 }, imported.Select(t => t.Item1.PulseNumber));
             Assert.All(imported, t =>
@@ -67,9 +94,9 @@ namespace WaveAppraise.Tests.Import
                 Assert.True(t.Item2);
                 Assert.Equal(WaveformType.HBM, t.Item1.Type);
                 Assert.Equal(DUTType.Resistor0Ohm, t.Item1.DUT);
-                Assert.Equal(2000, t.Item1.Voltage);
+                Assert.Equal(2000.5, t.Item1.Voltage);
                 Assert.Equal(CurrentProbeType.CT1, t.Item1.CurrentProbe);
-                Assert.Equal(20, t.Item1.Attenuation);
+                Assert.Equal(20.5, t.Item1.Attenuation);
                 Assert.Equal("PP-123", t.Item1.TesterSerialNumber);
                 Assert.Equal(15, t.Item1.RawWaveform.DataPoints.Count());
             });
@@ -150,6 +177,7 @@ namespace WaveAppraise.Tests.Import
         [InlineData("rigol.csv", "X,CH1,Start,Increment,\nSequence,Volt,start,increment\n0,1,\n1,2,")]
         [InlineData("range.txt", "Comment,\nStart,0\n1\n2\n3")]
         [InlineData("scimitar.xml", "<Scimitar><Waveform>")]
+        [InlineData("missing.txt", null)]
         public void MalformedFileGivesOneRecordWithAnException(string name, string content)
         {
             Assert.NotNull(Open(name, content).Single().Item1.Exception);

@@ -37,7 +37,10 @@ namespace WaveAppraise.Tests.Model
 
             Assert.Equal(new[] { 1000.0, -1000.0, 2000.0 }, collection.WaveformSets.Select(s => s.Voltage));
             Assert.Equal(new[] { 2, 1, 2 }, collection.WaveformSets.Select(s => s.IndividualWaveforms.Count()));
-            Assert.Throws<ArgumentOutOfRangeException>(() => collection.AddWaveforms(new[] { Pulse(WaveformType.HBM, DUTType.Resistor0Ohm, 0) }));
+
+            // An unparsed voltage (0) cannot form a set: that waveform is skipped, the others are added.
+            collection.AddWaveforms(new[] { Pulse(WaveformType.HBM, DUTType.Resistor0Ohm, 0), Pulse(WaveformType.HBM, DUTType.Resistor0Ohm, 3000) });
+            Assert.Equal(new[] { 1000.0, -1000.0, 2000.0, 3000.0 }, collection.WaveformSets.Select(s => s.Voltage));
         }
 
         [Fact]
