@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using GARDENOR.Framework.Calculation;
+using GARDENOR.Framework.Calculation.View;
 using GARDENOR.Math.Pipelined.Elements.Arithmetic;
 using GARDENOR.Math.Pipelined.Elements.Output;
 using WaveAppraise.Tests.Math;
@@ -40,6 +41,31 @@ namespace WaveAppraise.Tests.Framework
             Assert.Equal(4.0, (double)cached["Abs Output[2]"]);
             Assert.Equal(2, cached["EventNumber"]);
             Assert.Equal(7, cached["ResultCollectionID"]);
+        }
+
+        [Fact]
+        public void AxisExtentsSkipNaNOnRemovalAndKeepAnAllZeroAxisFinite()
+        {
+            // "Zero" has no non-zero magnitude, so its abs minimum is NaN.
+            var extents = new PlainAxisExtents();
+            extents.AddSeriesExtentsToCalculations(1, 1, 5, 5, "Pulse");
+            extents.AddSeriesExtentsToCalculations(0, double.NaN, 0, 0, "Zero");
+            extents.AddSeriesExtentsToCalculations(-2, 2, 3, 3, "Removed");
+            extents.RemoveSeriesesFromCalculations(new[] { "Removed" });
+            Assert.Equal(1, extents.RawAbsAxisMinimum);
+
+            extents.RemoveSeriesesFromCalculations(new[] { "Pulse" });
+            var scale = extents.CalculateLinearMinMaxInterval(new ChartAxis(), new System.Windows.Rect(0, 0, 300, 200), new System.Windows.Rect(0, 0, 1, 1));
+            Assert.True(scale.Min < 0 && scale.Max > 0 && scale.Spacing > 0);
+        }
+
+        /// <summary>AxisExtents without a chart axis, which needs WPF (the Y ranks' tick count).</summary>
+        private class PlainAxisExtents : AxisExtents
+        {
+            public PlainAxisExtents() : base(AxisRank.Primary) { }
+            public override void AddSeriesToExtentCalculations(IEnumerable<DataPointWithAbsOption> dataPoints, string seriesName) { }
+            protected override int DetermineTickCount(System.Windows.Rect uiViewportRectInPixels) => System.Math.Max(2, (int)(uiViewportRectInPixels.Height / 50));
+            protected override double ZoomPercent(System.Windows.Rect zoomRect) => 1.0 / zoomRect.Height;
         }
     }
 }

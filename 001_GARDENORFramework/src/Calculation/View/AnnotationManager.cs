@@ -235,9 +235,9 @@ namespace GARDENOR.Framework.Calculation.View
                 NumericXAxis xAxis = getCorrespondingXAxisFunc(annotation.XAxisRank);
                 NumericYAxis yAxis = getCorrespondingYAxisFunc(annotation.YAxisRank);
 
-                // Visibility here depends only on the Y axis, yet the X offset below also uses the
-                // X axis.
-                if (yAxis != null && !yAxis.IsLogarithmic)
+                // Both offsets below use a linear mapping, so the line is hidden when either axis
+                // is missing or logarithmic.
+                if (xAxis != null && !xAxis.IsLogarithmic && yAxis != null && !yAxis.IsLogarithmic)
                 {
                     uiElement.Visibility = Visibility.Visible;
 
@@ -264,7 +264,7 @@ namespace GARDENOR.Framework.Calculation.View
                 NumericXAxis xAxis = getCorrespondingXAxisFunc(annotation.XAxisRank);
                 NumericYAxis yAxis = getCorrespondingYAxisFunc(annotation.YAxisRank);
 
-                if (yAxis != null && !yAxis.IsLogarithmic)
+                if (xAxis != null && !xAxis.IsLogarithmic && yAxis != null && !yAxis.IsLogarithmic)
                 {
                     uiElement.Visibility = Visibility.Visible;
 
@@ -606,9 +606,19 @@ namespace GARDENOR.Framework.Calculation.View
         /// <returns>Returns the x pixel value where the annotation should be drawn.</returns>
         private static double CalculateXPixelOffset(double xValue, NumericXAxis xAxis, Rect sizeInPixels, Rect chartZoomRect)
         {
-            // Get the min and max
+            // Get the min and max; an unset (NaN) one falls back to the axis's actual bound
             double axisMin = xAxis.MinimumValue;
+            if (double.IsNaN(axisMin))
+            {
+                axisMin = xAxis.ActualMinimumValue;
+            }
+
             double axisMax = xAxis.MaximumValue;
+            if (double.IsNaN(axisMax))
+            {
+                axisMax = xAxis.ActualMaximumValue;
+            }
+
             double axisRange = axisMax - axisMin;
 
             // Perform the hit test
@@ -647,7 +657,7 @@ namespace GARDENOR.Framework.Calculation.View
         {
             double axisMin = yAxis.MinimumValue;
             // An unset minimum or maximum is NaN, so the axis's actual computed bounds are used
-            // instead. The X transform reads MinimumValue and MaximumValue only.
+            // instead, as in the X transform.
             if (double.IsNaN(axisMin))
             {
                 axisMin = yAxis.ActualMinimumValue;

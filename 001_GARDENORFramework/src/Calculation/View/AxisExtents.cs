@@ -150,10 +150,10 @@ namespace GARDENOR.Framework.Calculation.View
             {                
                 if (this.seriesAxisExtentsDict.Count > 0)
                 {
-                    // Unlike the add path, Min/Max here do not skip NaN: a series stored with NaN
-                    // can make the recomputed extent NaN.
-                    this.RawSignedAxisMinimum = this.seriesAxisExtentsDict.Min(kvp => kvp.Value.Item1);
-                    this.RawAbsAxisMinimum = this.seriesAxisExtentsDict.Min(kvp => kvp.Value.Item2);
+                    // As in the add path, NaN entries are skipped; Max already skips them, while Min
+                    // would return NaN, so the minimums leave them out first.
+                    this.RawSignedAxisMinimum = this.seriesAxisExtentsDict.Values.Select(v => v.Item1).Where(v => !double.IsNaN(v)).DefaultIfEmpty(double.NaN).Min();
+                    this.RawAbsAxisMinimum = this.seriesAxisExtentsDict.Values.Select(v => v.Item2).Where(v => !double.IsNaN(v)).DefaultIfEmpty(double.NaN).Min();
                     this.RawSignedAxisMaximum = this.seriesAxisExtentsDict.Max(kvp => kvp.Value.Item3);
                     this.RawAbsAxisMaximum = this.seriesAxisExtentsDict.Max(kvp => kvp.Value.Item4);
                 }
@@ -208,8 +208,9 @@ namespace GARDENOR.Framework.Calculation.View
             int tickCount = DetermineTickCount(viewportRect);
             double seriesAxisExtentRange = calculatedSignedMax - calculatedSignedMin;
             // Padding is 5% of the span, so a 0..80 range gets 4 added above and subtracted below
-            // before the nice scale is found.
-            double paddedValue = seriesAxisExtentRange * SeriesExtentPadding;
+            // before the nice scale is found. All-zero data has no span, so it is padded by one
+            // unit, as the nice scale needs a non-empty range.
+            double paddedValue = seriesAxisExtentRange == 0 ? 1 : seriesAxisExtentRange * SeriesExtentPadding;
 
             // An enforced limit replaces both the padding and any required limit on that side. A
             // required limit can only widen the range and never narrows it.

@@ -27,11 +27,8 @@ namespace GARDENOR.Framework.Calculation.View
 
         private void BucketBase_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Both handlers are detached on unload, so a control that is unloaded and then
-            // reloaded gets no further HandleLoaded call.
-            this.Loaded -= BucketBase_Loaded;
-            this.Unloaded -= BucketBase_Unloaded;
-
+            // Only the view-model handlers are detached on unload; the next Loaded attaches them
+            // again, so a control that is unloaded and reloaded (a tab switch) keeps updating.
             if (dataContext != null)
             {
                 dataContext.NewDataAvailable -= HandleNewDataAvailableEvent;
@@ -42,6 +39,15 @@ namespace GARDENOR.Framework.Calculation.View
 
         private void BucketBase_Loaded(object sender, RoutedEventArgs e)
         {
+            if (dataContext != null)
+            {
+                // Detaching first keeps a handler attached by BucketBase_DataContextChanged from
+                // being attached twice.
+                dataContext.NewDataAvailable -= HandleNewDataAvailableEvent;
+                dataContext.DataCleared -= HandleDataClearedEvent;
+                dataContext.NewDataAvailable += HandleNewDataAvailableEvent;
+                dataContext.DataCleared += HandleDataClearedEvent;
+            }
             HandleLoaded();
         }
 

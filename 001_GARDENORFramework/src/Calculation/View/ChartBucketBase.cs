@@ -312,11 +312,20 @@ namespace GARDENOR.Framework.Calculation.View
         /// </summary>
         protected override void HandleLoaded()
         {
+            if (chart != null)
+            {
+                // Reattaches what HandleUnloaded detached; detaching first keeps the handlers
+                // attached in OnApplyTemplate from being attached twice.
+                chart.WindowRectChanged -= Chart_WindowRectChanged;
+                chart.GridAreaRectChanged -= Chart_GridAreaRectChanged;
+                chart.WindowRectChanged += Chart_WindowRectChanged;
+                chart.GridAreaRectChanged += Chart_GridAreaRectChanged;
+            }
             this.HandleNewDataAvailable(dataContext.ResultCollectionID, 0, dataContext.AllowObsoleteDataToPersist);
         }
 
         /// <summary>
-        /// Only the chart handlers are detached here; they are attached again in OnApplyTemplate.
+        /// Only the chart handlers are detached here; they are attached again in HandleLoaded.
         /// </summary>
         protected override void HandleUnloaded()
         {

@@ -97,12 +97,13 @@ namespace GARDENOR.Framework.Calculation.View
                             //This process can be relatively expensive for wave form protocols.  It would be nice to not have to do it because
                             //we know the output hasn't changed, however we run this when the time slider changes or something and the output data often
                             //doesn't change because its of an old result collection
-                            bool yIsAbsolute = ((NumericAxisBase)axisExtentsManager.GetCorrespondingYAxis(output.YAxisRank)).IsLogarithmic;
-                            // On a logarithmic Y axis the points are given absolute Y values,
-                            // because a log axis cannot show signed values. X always starts out
-                            // signed here; HandlePlotXAxisLogarithmicallyChanged switches X later.
+                            bool xIsAbsolute = dataContext.BucketParameters.GetXAxis(output.XAxisRank).IsLogarithmic;
+                            bool yIsAbsolute = dataContext.BucketParameters.GetYAxis(output.YAxisRank).IsLogarithmic;
+                            // On a logarithmic axis the points are given absolute values, because
+                            // a log axis cannot show signed values; the scale is read from the
+                            // bucket, as the log-change handlers do.
                             dataPointCollection = ((Curve)latestData).DataPoints
-                                .Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, false, yIsAbsolute))
+                                .Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, xIsAbsolute, yIsAbsolute))
                                 .ToList();
                         }
                     }
@@ -110,10 +111,11 @@ namespace GARDENOR.Framework.Calculation.View
                     {
                         if (latestData != null)
                         {
-                            // Waveform points always start with both X and Y signed, whatever the
-                            // axis scale.
+                            // Waveform points follow the axis scale as curve points do.
+                            bool xIsAbsolute = dataContext.BucketParameters.GetXAxis(output.XAxisRank).IsLogarithmic;
+                            bool yIsAbsolute = dataContext.BucketParameters.GetYAxis(output.YAxisRank).IsLogarithmic;
                             dataPointCollection = ((Waveform)latestData).DataPoints
-                                .Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, false, false))
+                                .Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, xIsAbsolute, yIsAbsolute))
                                 .ToList();
                         }
                     }

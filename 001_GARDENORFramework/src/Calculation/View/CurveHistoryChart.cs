@@ -189,6 +189,11 @@ namespace GARDENOR.Framework.Calculation.View
 
                 foreach (var nameAndColorKVP in eventNumberToHistoryNameColorTracker)
                 {
+                    // An event with only a title output (its curve output hidden) has nothing to
+                    // plot.
+                    if (nameAndColorKVP.Value.CurveOrWaveformOutputParameters == null)
+                        continue;
+
                     var outputName = nameAndColorKVP.Value.CurveOrWaveformIndexedOutputName; 
                     var eventNumber = nameAndColorKVP.Key;
                     var curveOrWaveForm = nameAndColorKVP.Value.CurveOrWaveform;
@@ -238,17 +243,18 @@ namespace GARDENOR.Framework.Calculation.View
                     outputSeries.YAxis = axisExtentsManager.GetCorrespondingYAxis(outputParameters.YAxisRank);
 
                     List<DataPointWithAbsOption> newSeriesValues = new List<DataPointWithAbsOption>();
+                    // On a logarithmic axis, values are plotted as absolute values, since a log
+                    // axis cannot place zero or negative values; the scale is read from the
+                    // bucket, as the log-change handlers do.
+                    bool xIsAbsolute = dataContext.BucketParameters.GetXAxis(outputParameters.XAxisRank).IsLogarithmic;
+                    bool yIsAbsolute = dataContext.BucketParameters.GetYAxis(outputParameters.YAxisRank).IsLogarithmic;
                     if (curveOrWaveForm is GARDENOR.Math.DataTypes.Curve)
                     {
-                        // On a logarithmic Y axis, curve Y values are plotted as absolute values,
-                        // since a log axis cannot place zero or negative values; waveforms start
-                        // non-absolute here.
-                        bool yIsAbsolute = axisExtentsManager.GetCorrespondingYAxis(outputParameters.YAxisRank).IsLogarithmic;
-                        newSeriesValues = ((Curve)curveOrWaveForm).DataPoints.Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, XIsAbsolute: false, YIsAbsolute: yIsAbsolute)).ToList();
+                        newSeriesValues = ((Curve)curveOrWaveForm).DataPoints.Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, XIsAbsolute: xIsAbsolute, YIsAbsolute: yIsAbsolute)).ToList();
                     }
                     else if (curveOrWaveForm is GARDENOR.Math.DataTypes.Waveform)
                     {
-                        newSeriesValues = ((Waveform)curveOrWaveForm).DataPoints.Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, XIsAbsolute: false, YIsAbsolute: false)).ToList();
+                        newSeriesValues = ((Waveform)curveOrWaveForm).DataPoints.Select(dp => new DataPointWithAbsOption(dp.Item1, dp.Item2, XIsAbsolute: xIsAbsolute, YIsAbsolute: yIsAbsolute)).ToList();
                         
                     }
                     outputSeries.ItemsSource = newSeriesValues;

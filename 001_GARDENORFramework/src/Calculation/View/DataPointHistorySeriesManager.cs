@@ -143,13 +143,13 @@ namespace GARDENOR.Framework.Calculation.View
                     // The cast assumes every history value is a DataPoint; any other value type
                     // throws here and leaves notification suppressed.
                     var dataPoint = (DataPoint)eventData.Value;
-                    // New points take their Y display mode from the current Y axis, while X always
-                    // starts as not absolute, so a logarithmic X axis is only applied to existing
-                    // points by HandlePlotXAxisLogarithmicallyChanged.
+                    // New points take their display modes from the current axes in the bucket
+                    // parameters, as the log-change handlers below do, so the whole line uses one
+                    // mode.
                     this.seriesItemsSource.Add(
-                        new DataPointWithAbsOption(dataPoint.X, dataPoint.Y, false,
-                        axisExtentsManager.GetCorrespondingYAxis(
-                            this.OutputParameters.YAxisRank).IsLogarithmic));
+                        new DataPointWithAbsOption(dataPoint.X, dataPoint.Y,
+                        bucketParameters.GetXAxis(this.OutputParameters.XAxisRank).IsLogarithmic,
+                        bucketParameters.GetYAxis(this.OutputParameters.YAxisRank).IsLogarithmic));
                 }
             }
             if (anyDataAdded)
