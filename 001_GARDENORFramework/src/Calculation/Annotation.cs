@@ -86,8 +86,8 @@ namespace GARDENOR.Framework.Calculation
 
         #region IComparable Members
         /// <summary>
-        /// Equal only when context, name and both axis ranks match; otherwise ordered by name, and
-        /// equal names fall through to 1, so the order is not symmetric.
+        /// Equal only when context, name and both axis ranks match; otherwise ordered by name, then
+        /// by context and the axis ranks. A null name sorts first.
         /// </summary>
         public virtual Int32 CompareTo(Object obj)
         {
@@ -113,7 +113,7 @@ namespace GARDENOR.Framework.Calculation
                     // When the annotations are of different context and its the name and its either xAxis or yAxis
                     // is the same, then it is a duplicate annotation regardless of its value.
                     // In general, the name and its either xAxis or yAxis is unique in both context.
-                    var result = Name.CompareTo(apObj.Name);
+                    var result = string.Compare(Name, apObj.Name);
                     if (result != 0)
                     {
                         return result;
@@ -125,9 +125,12 @@ namespace GARDENOR.Framework.Calculation
                 throw new ArgumentException("Object is not a AnnotationParameters");
             }
 
-            // Reached when names match but context or an axis rank differs, so a.CompareTo(b) and
-            // b.CompareTo(a) both give 1.
-            return 1;
+            // Reached when names match but context or an axis rank differs: those decide the order,
+            // so a.CompareTo(b) and b.CompareTo(a) have opposite signs.
+            var other = (Annotation)obj;
+            var tieBreak = string.CompareOrdinal(ContextName, other.ContextName);
+            if (tieBreak == 0) tieBreak = XAxisRank.CompareTo(other.XAxisRank);
+            return tieBreak != 0 ? tieBreak : YAxisRank.CompareTo(other.YAxisRank);
         }
         #endregion IComparable Members
     }

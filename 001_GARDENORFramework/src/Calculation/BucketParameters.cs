@@ -72,10 +72,11 @@ namespace GARDENOR.Framework.Calculation
         #endregion
 
         /// <summary>
-        /// Returns 0 only when the outputs match as a set, no axis block below returns early, and
-        /// type, name and the three flags are equal. Otherwise the result comes from the names, and
-        /// equal names give 1, so differing parameters never compare as equal. Any null is
-        /// greater-than, and a non-BucketParameters argument throws.
+        /// Returns 0 only when the outputs match as a set, each axis is equal or missing on both
+        /// sides, and type, name and the three flags are equal. Otherwise the result comes from the
+        /// first axis that differs, else from the names, and equal names give 1, so differing
+        /// parameters never compare as equal. Any null is greater-than, and a non-BucketParameters
+        /// argument throws.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -93,58 +94,53 @@ namespace GARDENOR.Framework.Calculation
                     // side.
                     if (AreOtherBucketParametersOutputParametersEqual(otherBucketParameters) == true)
                     {
-                        // Each axis block is entered only when exactly one side has that axis.
-                        // When both have it or both lack it, that axis does not affect the result.
-                        if (((this.PrimaryXAxis == null && otherBucketParameters.PrimaryXAxis != null) ||
-                             (this.PrimaryXAxis != null && otherBucketParameters.PrimaryXAxis == null)))
+                        // Each axis block is entered when either side has that axis; a missing
+                        // axis sorts before a present one. When both lack it, that axis does not
+                        // affect the result.
+                        if (this.PrimaryXAxis != null || otherBucketParameters.PrimaryXAxis != null)
                         {
-                            int chartPrimaryXAxis = this.PrimaryXAxis.CompareTo(otherBucketParameters.PrimaryXAxis);
+                            int chartPrimaryXAxis = this.PrimaryXAxis?.CompareTo(otherBucketParameters.PrimaryXAxis) ?? -1;
                             if (chartPrimaryXAxis != 0)
                             {
                                 return chartPrimaryXAxis;
                             }
                         }
-                        if (((this.PrimaryYAxis == null && otherBucketParameters.PrimaryYAxis != null) ||
-                             (this.PrimaryYAxis != null && otherBucketParameters.PrimaryYAxis == null)))
+                        if (this.PrimaryYAxis != null || otherBucketParameters.PrimaryYAxis != null)
                         {
-                            int chartPrimaryYAxis = this.PrimaryYAxis.CompareTo(otherBucketParameters.PrimaryYAxis);
+                            int chartPrimaryYAxis = this.PrimaryYAxis?.CompareTo(otherBucketParameters.PrimaryYAxis) ?? -1;
                             if (chartPrimaryYAxis != 0)
                             {
                                 return chartPrimaryYAxis;
                             }
                             
                         }
-                        if (((this.SecondaryXAxis == null && otherBucketParameters.SecondaryXAxis != null) ||
-                            (this.SecondaryXAxis != null && otherBucketParameters.SecondaryXAxis == null)))
+                        if (this.SecondaryXAxis != null || otherBucketParameters.SecondaryXAxis != null)
                         {
-                            int chartSecondaryXAxis = this.SecondaryXAxis.CompareTo(otherBucketParameters.SecondaryXAxis);
+                            int chartSecondaryXAxis = this.SecondaryXAxis?.CompareTo(otherBucketParameters.SecondaryXAxis) ?? -1;
                             if (chartSecondaryXAxis != 0)
                             {
                                 return chartSecondaryXAxis;
                             }
                         }
-                        if (((this.SecondaryYAxis == null && otherBucketParameters.SecondaryYAxis != null)||
-                            (this.SecondaryYAxis != null && otherBucketParameters.SecondaryYAxis == null)))
+                        if (this.SecondaryYAxis != null || otherBucketParameters.SecondaryYAxis != null)
                         {
-                            int chartSecondaryYAxis = this.SecondaryYAxis.CompareTo(otherBucketParameters.SecondaryYAxis);
+                            int chartSecondaryYAxis = this.SecondaryYAxis?.CompareTo(otherBucketParameters.SecondaryYAxis) ?? -1;
                             if (chartSecondaryYAxis != 0)
                             {
                                 return chartSecondaryYAxis;
                             }
                         }
-                        if (((this.TertiaryXAxis == null && otherBucketParameters.TertiaryXAxis != null) ||
-                             (this.TertiaryXAxis != null && otherBucketParameters.TertiaryXAxis == null)))
+                        if (this.TertiaryXAxis != null || otherBucketParameters.TertiaryXAxis != null)
                         {
-                            int chartTertiaryXAxis = this.TertiaryXAxis.CompareTo(otherBucketParameters.TertiaryXAxis);
+                            int chartTertiaryXAxis = this.TertiaryXAxis?.CompareTo(otherBucketParameters.TertiaryXAxis) ?? -1;
                             if (chartTertiaryXAxis != 0)
                             {
                                 return chartTertiaryXAxis;
                             }
                         }
-                        if (((this.TertiaryYAxis == null && otherBucketParameters.TertiaryYAxis != null) ||
-                            (this.TertiaryYAxis != null && otherBucketParameters.TertiaryYAxis == null)))
+                        if (this.TertiaryYAxis != null || otherBucketParameters.TertiaryYAxis != null)
                         {
-                            int chartTertiaryYAxis = this.TertiaryYAxis.CompareTo(otherBucketParameters.TertiaryYAxis);
+                            int chartTertiaryYAxis = this.TertiaryYAxis?.CompareTo(otherBucketParameters.TertiaryYAxis) ?? -1;
                             if (chartTertiaryYAxis != 0)
                             {
                                 return chartTertiaryYAxis;
@@ -167,7 +163,7 @@ namespace GARDENOR.Framework.Calculation
 
 
                     //By Name, sort by bucket parameter name
-                    var nameResult = this.Name.CompareTo(((BucketParameters)obj).Name);
+                    var nameResult = string.Compare(this.Name, ((BucketParameters)obj).Name);
                     return nameResult != 0 ? nameResult : 1;
                 }
                 else

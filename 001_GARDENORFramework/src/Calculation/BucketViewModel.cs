@@ -245,20 +245,20 @@ namespace GARDENOR.Framework.Calculation
         {
             var isWaveform = bucketParameters.BucketParametersType == BucketParametersType.Waveform || bucketParameters.BucketParametersType == BucketParametersType.WaveformHistory;
 
-            // The chart template from the resources is copied to the target path first, so an
-            // existing file there is overwritten. Excel then opens and fills this copy.
-            if (isWaveform)
-            {
-                File.WriteAllBytes(fullPathName, Resources.WaveformChart);
-            }
-            else
-            {
-                File.WriteAllBytes(fullPathName, Resources.CurveChart);
-            }
-
             Microsoft.Office.Interop.Excel.Application app = null;
             try
             {
+                // The chart template from the resources is copied to the target path first, so an
+                // existing file there is overwritten. Excel then opens and fills this copy.
+                if (isWaveform)
+                {
+                    File.WriteAllBytes(fullPathName, Resources.WaveformChart);
+                }
+                else
+                {
+                    File.WriteAllBytes(fullPathName, Resources.CurveChart);
+                }
+
                 app = ExcelExtensions.CreateMicrosoftOfficeExcelApp();
 
                 var workbook = ExcelExtensions.OpenWorkbook(fullPathName, app);
@@ -386,6 +386,7 @@ namespace GARDENOR.Framework.Calculation
             {
                 var message = "Exception while exporting to Excel: " + ex.ToString();
                 logger.Error("Exception while exporting to Excel", ex);
+                MessageBox.Show(message, "Exception While Exporting");
             }
             finally
             {

@@ -63,9 +63,8 @@ namespace GARDENOR.Framework.Calculation
 
         /// <summary>
         /// Returns 0 only when context, name, type, unit and both axis ranks all match. Otherwise
-        /// the order follows Name; when names are equal but other fields differ it always returns
-        /// 1, so a.CompareTo(b) and b.CompareTo(a) can both be 1. A null Name on this instance
-        /// throws.
+        /// the order follows Name (a null Name sorts first), then context, type, unit and the axis
+        /// ranks, so a.CompareTo(b) and b.CompareTo(a) have opposite signs.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -81,10 +80,16 @@ namespace GARDENOR.Framework.Calculation
                     this.XAxisRank == that.XAxisRank &&
                     this.YAxisRank == that.YAxisRank)
                     return 0;
-                else if (this.Name.CompareTo(that.Name) != 0)
-                    return this.Name.CompareTo(that.Name);
+                else if (string.Compare(this.Name, that.Name) != 0)
+                    return string.Compare(this.Name, that.Name);
                 else
-                    return 1;
+                {
+                    int result = string.CompareOrdinal(this.ContextName, that.ContextName);
+                    if (result == 0) result = string.CompareOrdinal(this.OutputType, that.OutputType);
+                    if (result == 0) result = this.UnitType.CompareTo(that.UnitType);
+                    if (result == 0) result = this.XAxisRank.CompareTo(that.XAxisRank);
+                    return result != 0 ? result : this.YAxisRank.CompareTo(that.YAxisRank);
+                }
             }
             else
                 throw new ArgumentException("Object is not a OutputParameters");

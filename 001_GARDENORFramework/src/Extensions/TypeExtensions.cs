@@ -14,7 +14,8 @@ namespace GARDENOR.Framework.Extensions
         {
             // Removes all namespaces from the type
             // Return only the last entry from the split, which is the component without the namespace.
-            return type.ToString().Split('.').Last();
+            // A generic type's text ends in its type arguments, so its own Name (such as List`1) is used.
+            return type.IsGenericType ? type.Name : type.ToString().Split('.').Last();
         }
     }
 }

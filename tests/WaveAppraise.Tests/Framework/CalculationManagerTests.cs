@@ -44,6 +44,19 @@ namespace WaveAppraise.Tests.Framework
         }
 
         [Fact]
+        public void BucketParametersCompareTheirAxes()
+        {
+            var noAxis = new BucketParameters { Name = "Chart", Outputs = new List<OutputParameters>() };
+            var linear = new BucketParameters { Name = "Chart", Outputs = new List<OutputParameters>(), PrimaryYAxis = new ChartAxis() };
+            var logarithmic = new BucketParameters { Name = "Chart", Outputs = new List<OutputParameters>(), PrimaryYAxis = new ChartAxis { IsLogarithmic = true } };
+
+            Assert.Equal(-1, noAxis.CompareTo(linear));
+            Assert.Equal(1, linear.CompareTo(noAxis));
+            Assert.Equal(-1, linear.CompareTo(logarithmic));
+            Assert.Equal(0, linear.CompareTo(new BucketParameters { Name = "Chart", Outputs = new List<OutputParameters>(), PrimaryYAxis = new ChartAxis() }));
+        }
+
+        [Fact]
         public void AxisExtentsSkipNaNOnRemovalAndKeepAnAllZeroAxisFinite()
         {
             // "Zero" has no non-zero magnitude, so its abs minimum is NaN.

@@ -166,9 +166,10 @@ namespace GARDENOR.Framework.Calculation.Designer
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            // elementDragStart is not cleared here. It is reset only by the next button-less mouse
-            // move.
+            // The connector handlers have already seen this release, so both drag starts end
+            // here.
             elementInputDragStart = null;
+            elementDragStart = null;
 
             var dataContext = DataContext as PipelineDesignerVM;
             if (dataContext != null)

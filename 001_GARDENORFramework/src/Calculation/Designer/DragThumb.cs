@@ -78,9 +78,9 @@ namespace GARDENOR.Framework.Calculation.Designer
                 // Did the user hold down the shift key?
                 bool shiftDown = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
 
-                // On a plain click the Shift state is ignored, so Shift only toggles selection
-                // during a drag.
-                if (checkForShiftKey)
+                // During a drag the Shift state is ignored, so Shift only toggles selection on a
+                // plain click.
+                if (!checkForShiftKey)
                 {
                     shiftDown = false;
                 }

@@ -33,6 +33,7 @@ namespace GARDENOR.Framework.Calculation.Designer
             if (dataContext != null)
             {
                 dataContext.SetDropTargetPositionRelativeToElementFunc(null);
+                dataContext.SetElementSizeFunc(null);
             }
 
             dataContext = e.NewValue as ElementVM;

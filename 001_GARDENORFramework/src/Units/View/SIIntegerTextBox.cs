@@ -5,12 +5,18 @@ namespace GARDENOR.Framework.Units.View
     public class SIIntegerTextBox : SINumberTextBox<int>
     {
         /// <summary>
-        /// Rounds half to even, e.g. 2.5 gives 2; values outside the int range throw
-        /// OverflowException.
+        /// Rounds half to even, e.g. 2.5 gives 2. A value outside the int range is rejected:
+        /// Value keeps its last good number and the text is redrawn from it.
         /// </summary>
         protected override void SetSINumberValue(double newValue)
         {
-            Value = Convert.ToInt32(newValue);
+            try
+            {
+                Value = Convert.ToInt32(newValue);
+            }
+            catch (OverflowException)
+            {
+            }
         }
     }
 }
