@@ -107,7 +107,7 @@ namespace GARDENOR.WaveAppraise.View
             // Detaching from the old view model keeps a replaced one from closing this window.
             if(dialogVM != null)
             {
-                dialogVM.RequestClose -= InlineDialogVM_RequestClose;
+                dialogVM.RequestClose -= DialogVM_RequestClose;
             }
 
             // A DataContext that is not a DialogVM leaves the window with no close wiring.
@@ -115,11 +115,11 @@ namespace GARDENOR.WaveAppraise.View
 
             if(dialogVM != null)
             {
-                dialogVM.RequestClose += InlineDialogVM_RequestClose;
+                dialogVM.RequestClose += DialogVM_RequestClose;
             }
         }
 
-        private void InlineDialogVM_RequestClose(object sender, EventArgs e)
+        private void DialogVM_RequestClose(object sender, EventArgs e)
         {
             this.Close();
         }

@@ -74,29 +74,29 @@ namespace GARDENOR.WaveAppraise.View
                 {
                     stagingWaveformsItemsControlCount = StagingWaveformsItemsControl.Items.Count;
 
-                    ContentPresenter itemIsGLIDval = null;
+                    ContentPresenter zeroVoltageItem = null;
                     // Finds the first staged waveform whose voltage is still 0.
                     for (int itemIdx = 0; itemIdx < StagingWaveformsItemsControl.Items.Count; itemIdx++)
                     {
                         //https://stackoverflow.com/questions/9275350/how-to-find-an-item-in-a-wpf-itemscontrol
                         //https://stackoverflow.com/questions/953196/get-index-of-childelement-in-itemscontrol
 
-                        DependencyObject i = StagingWaveformsItemsControl.ItemContainerGenerator.ContainerFromIndex(itemIdx);
-                        ContentPresenter c = i as ContentPresenter;
+                        DependencyObject container = StagingWaveformsItemsControl.ItemContainerGenerator.ContainerFromIndex(itemIdx);
+                        ContentPresenter c = container as ContentPresenter;
 
                         if ((c.DataContext as Import.StagingWaveformVM).Voltage == 0)
                         {
-                            itemIsGLIDval = c;
+                            zeroVoltageItem = c;
                             // Setting the index to the count ends the loop after the first match.
                             itemIdx = StagingWaveformsItemsControl.Items.Count;     //ensure we get out of loop, equals to loop limit
                         }
                     }
 
-                    if (itemIsGLIDval != null)
+                    if (zeroVoltageItem != null)
                     {
-                        DataTemplate d = itemIsGLIDval.ContentTemplate;
+                        DataTemplate d = zeroVoltageItem.ContentTemplate;
                         // The named text box is looked up inside this item's template instance.
-                        FrameworkElement voltageTextBox = (FrameworkElement)d.FindName("voltageTextBox", itemIsGLIDval);
+                        FrameworkElement voltageTextBox = (FrameworkElement)d.FindName("voltageTextBox", zeroVoltageItem);
 
                         //https://stackoverflow.com/questions/9395784/wpf-combobox-selecteditem-doesnt-work-right-after-drop-down
                         Action action = () => {
