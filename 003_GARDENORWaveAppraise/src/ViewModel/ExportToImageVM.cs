@@ -110,8 +110,8 @@ namespace GARDENOR.WaveAppraise.ViewModel
                         // in the finally block.
                         List<MemoryStream> streams = new List<MemoryStream>();
 
-                        InProgressDialogVM inVM = new InProgressDialogVM("Exporting To Image...", "Exporting waveforms to images, please wait.  (The screen will temporarily switch to each waveform during this process)", new List<Action<DialogResult, DialogVM>>());
-                        ShowDialogVM(inVM);
+                        InProgressDialogVM inProgressDialogVM = new InProgressDialogVM("Exporting To Image...", "Exporting waveforms to images, please wait.  (The screen will temporarily switch to each waveform during this process)", new List<Action<DialogResult, DialogVM>>());
+                        ShowDialogVM(inProgressDialogVM);
 
                         try
                         {
@@ -200,7 +200,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 
                             // Closes the progress dialog on success and on failure alike, so the
                             // UI never stays blocked.
-                            inVM.ExecuteDialogResultVMCommand.Execute(new DialogResultVM(DialogResult.Ok));
+                            inProgressDialogVM.ExecuteDialogResultVMCommand.Execute(new DialogResultVM(DialogResult.Ok));
                         }
                     }
                 });

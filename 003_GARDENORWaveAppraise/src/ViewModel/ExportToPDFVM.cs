@@ -525,22 +525,22 @@ namespace GARDENOR.WaveAppraise.ViewModel
 			// The two-argument StandardMeasurement is used only for its formatted voltage. Its
 			// limits and Pass are never read here.
 			var voltageMeasurement = new StandardMeasurement("Voltage", voltage, numericFormat, SIUnitType.Voltage);
-			var row12 = table.AddRow();
+			var row = table.AddRow();
 			// Column 1 holds the index only in individual mode. In combined mode there is no index
 			// column, the outcome takes column 1, and index is ignored. These indices must match
 			// the columns laid out by DrawSummaryTableHeader.
-			var formatColumnIndex = 1;
+			var indexColumnIndex = 1;
 			var outcomeColumnIndex = isCombinedWaveforms ? 1 : 2;
 			var remarksColumnIndex = isCombinedWaveforms ? 2 : 3;
 
-			row12.Cells[0].AddParagraph(voltageMeasurement.ValueUI);
+			row.Cells[0].AddParagraph(voltageMeasurement.ValueUI);
 			if (!isCombinedWaveforms)
 			{
-				row12.Cells[formatColumnIndex].AddParagraph(index.ToString());
+				row.Cells[indexColumnIndex].AddParagraph(index.ToString());
 			}
-			var p = row12.Cells[outcomeColumnIndex].AddParagraph(isPassing ? "Pass" : "Fail");
+			var p = row.Cells[outcomeColumnIndex].AddParagraph(isPassing ? "Pass" : "Fail");
 			p.Style = isPassing ? "Pass" : "Fail";
-			row12.Cells[remarksColumnIndex].AddParagraph(remarks);
+			row.Cells[remarksColumnIndex].AddParagraph(remarks);
 		}
 
 		/// <summary>
@@ -806,11 +806,11 @@ namespace GARDENOR.WaveAppraise.ViewModel
 		/// <returns>An <see cref="IEnumerable{T}"/> of the <see cref="StandardMeasurement"/>.</returns>
 		static IEnumerable<StandardMeasurement> RetrieveHBM0OhmJS001StandardMeasurements(IDictionary<string, object> pipelineOutputCache, string numericFormat)
 		{
-			var psmvms = new List<StandardMeasurement>();
+			var measurements = new List<StandardMeasurement>();
 			// Every key read below must exist in the cache, or the indexer throws
 			// KeyNotFoundException. Each Pass entry must be a boxed bool. The list order is the
 			// row order in the table.
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Peak Current (Ips)",
 				pipelineOutputCache["Ips Value Output"],
 				pipelineOutputCache["Ips Min Allowed Signed Output"],
@@ -820,7 +820,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.Amps
 				)
 			);
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Rise Time (Tr)",
 				pipelineOutputCache["Rise Time Value Output"],
 				pipelineOutputCache["Rise Time Min Output"],
@@ -830,7 +830,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.Time
 				)
 			);
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Decay Time (Td)",
 				pipelineOutputCache["Decay Time Value Output"],
 				pipelineOutputCache["Decay Time Min Allowed Output"],
@@ -840,7 +840,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.Time
 				)
 			);
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Ring % (Ir)",
 				(double)pipelineOutputCache["Total Ring Percent Value Output"] * 100.0,
 				0,
@@ -850,7 +850,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.MetricFraction
 				)
 			);
-			return psmvms;
+			return measurements;
 		}
 
 		/// <summary>
@@ -861,10 +861,10 @@ namespace GARDENOR.WaveAppraise.ViewModel
 		/// <returns>An <see cref="IEnumerable{T}"/> of the <see cref="StandardMeasurement"/>.</returns>
 		static IEnumerable<StandardMeasurement> RetrieveHBM500OhmJS001StandardMeasurements(IDictionary<string, object> pipelineOutputCache, string numericFormat)
 		{
-			var psmvms = new List<StandardMeasurement>();
+			var measurements = new List<StandardMeasurement>();
 			// Peak current is read from the signed maximum of the current through the DUT and
 			// compared with signed limits. Only these two rows are reported for this standard.
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Peak Current (Ips)",
 				pipelineOutputCache["Current Through DUT Signed Max Value Output"],
 				pipelineOutputCache["Ips Min Signed Output"],
@@ -874,7 +874,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.Amps
 				)
 			);
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Rise Time (Tr)",
 				pipelineOutputCache["Rise Time Value Output"],
 				pipelineOutputCache["Rise Time Min Output"],
@@ -884,7 +884,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.Time
 				)
 			);
-			return psmvms;
+			return measurements;
 		}
 
 		/// <summary>
@@ -895,8 +895,8 @@ namespace GARDENOR.WaveAppraise.ViewModel
 		/// <returns>An <see cref="IEnumerable{T}"/> of the <see cref="StandardMeasurement"/>.</returns>
 		static IEnumerable<StandardMeasurement> RetrieveCDMJS002StandardMeasurements(IDictionary<string, object> pipelineOutputCache, string numericFormat)
 		{
-			var psmvms = new List<StandardMeasurement>();
-			psmvms.Add(new StandardMeasurement(
+			var measurements = new List<StandardMeasurement>();
+			measurements.Add(new StandardMeasurement(
 				"Max Current (Ip)",
 				pipelineOutputCache["Current Through DUT Signed Max Value Output"],
 				pipelineOutputCache["Peak Current Min Signed Output"],
@@ -907,7 +907,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				)
 			);
 			// Rise time has no lower limit here, so 0 is shown as the minimum.
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Rise Time (Tr)",
 				pipelineOutputCache["Rise Time Value Output"],
 				0,
@@ -917,7 +917,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.Time
 				)
 			);
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Full Width at Half Max (FWHM)",
 				pipelineOutputCache["Full Width Half Max Time Output"],
 				pipelineOutputCache["Full Width Half Max Min Output"],
@@ -928,7 +928,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				)
 			);
 			// Undershoot uses 0 as the lower bound and the cached signed value as the upper bound.
-			psmvms.Add(new StandardMeasurement(
+			measurements.Add(new StandardMeasurement(
 				"Undershoot (Ip2)",
 				pipelineOutputCache["Undershoot Max Zero Signed Value Output"],
 				0,
@@ -938,7 +938,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 				SIUnitType.Amps
 				)
 			);
-			return psmvms;
+			return measurements;
 		}
 
 		/// <summary>
