@@ -113,7 +113,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
                     }
                 }
 
-                ((SectionHeaderVM)Parent).HandleDescendentWasSelected(descendants);
+                Parent.HandleDescendentWasSelected(descendants);
             }
             else
             {

@@ -211,7 +211,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 
         private int RemoveEmptyWaveformSets()
         {
-            return RemoveWaveformSets(waveformSetVMs.Cast<WaveformSetVM>().Where(wsvm => wsvm.SubSections.Count() == 0).ToList());
+            return RemoveWaveformSets(waveformSetVMs.Where(wsvm => wsvm.SubSections.Count() == 0).ToList());
         }
 
         /// <summary>
