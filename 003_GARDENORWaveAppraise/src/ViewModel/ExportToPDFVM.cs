@@ -240,8 +240,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
 		{
 			// The Unit casts go through points. Example: Letter is 8.5in = 612pt; minus two 0.5in
 			// (36pt) margins this leaves 540pt. A4 at 21cm ≈ 595.3pt leaves ≈ 523.3pt.
-			var width = (PDF.Unit)((float)pageSetup.PageWidth - ((float)pageSetup.LeftMargin + (float)pageSetup.RightMargin));
-			return width;
+			return (PDF.Unit)((float)pageSetup.PageWidth - ((float)pageSetup.LeftMargin + (float)pageSetup.RightMargin));
 		}
 
 		/// <summary>
@@ -721,7 +720,6 @@ namespace GARDENOR.WaveAppraise.ViewModel
 			}
 
 			var contentWidth = CalculatePageContentWidth(section.PageSetup);
-			var passColumn = (PDF.Unit)((double)contentWidth * 0.16);
 
 			var table = section.AddTable();
 			table.Style = "Table";

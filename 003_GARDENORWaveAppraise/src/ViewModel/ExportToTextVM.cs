@@ -150,7 +150,7 @@ namespace GARDENOR.WaveAppraise.ViewModel
                                 // Only scalar values that CsvHelper can write as a single field
                                 // become columns; collections and other objects in the cache are
                                 // skipped.
-                                if (output.Value is double unused1 || output.Value is bool unused2 || output.Value is int unused3 || output.Value is string unused4)
+                                if (output.Value is double || output.Value is bool || output.Value is int || output.Value is string)
                                 {
                                     // The set removes duplicates, so a key shared by many sets
                                     // produces one column.
