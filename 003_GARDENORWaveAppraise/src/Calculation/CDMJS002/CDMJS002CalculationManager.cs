@@ -529,15 +529,15 @@ namespace GARDENOR.WaveAppraise.Calculation.CDMJS002
 
             elements.Add(WaveAppraiseCalculationManagerExtensions.CreateOutputElement<double>(integrate));
 
-            var trimStart2 = new TrimStart();
-            trimStart2.Output.Binding = CurrentThroughDUTAbsoluteAfterMaxTimeKey;
-            trimStart2.FindInput("input").Binding = "Current Through DUT Absolute";
-            trimStart2.FindInput("boundary").Binding = "Current Through DUT Absolute Max Time";
-            elements.Add(trimStart2);
+            var trimStartAfterMaxTime = new TrimStart();
+            trimStartAfterMaxTime.Output.Binding = CurrentThroughDUTAbsoluteAfterMaxTimeKey;
+            trimStartAfterMaxTime.FindInput("input").Binding = "Current Through DUT Absolute";
+            trimStartAfterMaxTime.FindInput("boundary").Binding = "Current Through DUT Absolute Max Time";
+            elements.Add(trimStartAfterMaxTime);
 
             var getEndOfInitialSpikeDataPoint = new FirstDataPointAtYThreshold();
             getEndOfInitialSpikeDataPoint.Output.Binding = EndOfInitialSpikeDataPointKey;
-            getEndOfInitialSpikeDataPoint.FindInput("input").Binding = trimStart2.Output.Binding;
+            getEndOfInitialSpikeDataPoint.FindInput("input").Binding = trimStartAfterMaxTime.Output.Binding;
             getEndOfInitialSpikeDataPoint.FindInput("threshold").Binding = "Zero Value";
             elements.Add(getEndOfInitialSpikeDataPoint);
 
@@ -552,15 +552,15 @@ namespace GARDENOR.WaveAppraise.Calculation.CDMJS002
             trimEnd.FindInput("boundary").Binding = getEndOfInitialSpikeTime.Output.Binding;
             elements.Add(trimEnd);
 
-            var integrate2 = new Integral();
-            integrate2.Output.Binding = "Initial Spike Charge";
-            integrate2.FindInput("input").Binding = trimEnd.Output.Binding;
-            elements.Add(integrate2);
+            var integrateInitialSpike = new Integral();
+            integrateInitialSpike.Output.Binding = "Initial Spike Charge";
+            integrateInitialSpike.FindInput("input").Binding = trimEnd.Output.Binding;
+            elements.Add(integrateInitialSpike);
 
             // C = Q / V: the charge of the initial spike over the test voltage.
             var capacitance = new Math.Pipelined.Elements.Arithmetic.Divide();
             capacitance.Output.Binding = CapacitanceKey;
-            capacitance.FindInput("dividend").Binding = integrate2.Output.Binding;
+            capacitance.FindInput("dividend").Binding = integrateInitialSpike.Output.Binding;
             capacitance.FindInput("divisor").Binding = "Signed Voltage";
             elements.Add(capacitance);
 
@@ -569,10 +569,10 @@ namespace GARDENOR.WaveAppraise.Calculation.CDMJS002
             return elements;
         }
 
-        private static IEnumerable<Math.Pipelined.Element> ExtractCDMJS002StandardPropertyAndOutputIt<T>(Math.Pipelined.Element hbmJS001StandardElement,
+        private static IEnumerable<Math.Pipelined.Element> ExtractCDMJS002StandardPropertyAndOutputIt<T>(Math.Pipelined.Element cdmJS002StandardElement,
             string outputBinding)
         {
-            var element = ExtractCDMJS002StandardProperty(hbmJS001StandardElement, outputBinding);
+            var element = ExtractCDMJS002StandardProperty(cdmJS002StandardElement, outputBinding);
 
             return new List<Math.Pipelined.Element>
             {

@@ -145,31 +145,31 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
         protected override IEnumerable<Element> GeneratePipelineElements()
         {
             var elementList = new List<Element>(base.GeneratePipelineElements());
-            bool compPersonalityNoise = true;
+            bool compensateForNoise = true;
 
             // With no HBM0OhmJS001 standard settings, the default of true stays in place.
             if (HBMStandardSettings != null)
             {
-                compPersonalityNoise = HBMStandardSettings.CompensateForNoise;
+                compensateForNoise = HBMStandardSettings.CompensateForNoise;
             }
 
             // The calculation's output binding is the name every extractor reads through
             // ExtractHBM0OhmJS001StandardProperty.
-            HBM0OhmJS001Calculation hbm_0_OHM_JS001Calculation = new HBM0OhmJS001Calculation();
+            HBM0OhmJS001Calculation hbmCalculation = new HBM0OhmJS001Calculation();
 
-            hbm_0_OHM_JS001Calculation.Output.Binding = "HBM0OhmJS001Calculation";
-            hbm_0_OHM_JS001Calculation.FindInput("compensateForNoise").Binding = CompensateForNoiseKey;
-            hbm_0_OHM_JS001Calculation.FindInput("compensateForNoiseCutoffTime").Binding = CompensateForNoiseCutoffTimeKey;
-            hbm_0_OHM_JS001Calculation.FindInput("peakCurrentDerivationOffsetTime").Binding = PeakCurrentDerivationOffsetTimeKey;
-            hbm_0_OHM_JS001Calculation.FindInput("findDoublePeak").Binding = FindDoublePeakKey;
-            hbm_0_OHM_JS001Calculation.FindInput("doublePeakPercentIncrease").Binding = DoublePeakPercentIncreaseKey;
-            hbm_0_OHM_JS001Calculation.FindInput("doublePeakLowerPercentCutoff").Binding = DoublePeakLowerPercentCutoffKey;
+            hbmCalculation.Output.Binding = "HBM0OhmJS001Calculation";
+            hbmCalculation.FindInput("compensateForNoise").Binding = CompensateForNoiseKey;
+            hbmCalculation.FindInput("compensateForNoiseCutoffTime").Binding = CompensateForNoiseCutoffTimeKey;
+            hbmCalculation.FindInput("peakCurrentDerivationOffsetTime").Binding = PeakCurrentDerivationOffsetTimeKey;
+            hbmCalculation.FindInput("findDoublePeak").Binding = FindDoublePeakKey;
+            hbmCalculation.FindInput("doublePeakPercentIncrease").Binding = DoublePeakPercentIncreaseKey;
+            hbmCalculation.FindInput("doublePeakLowerPercentCutoff").Binding = DoublePeakLowerPercentCutoffKey;
             // The waveform input is the DUT current trace, not the raw measured channel. "Signed
             // Voltage" goes in next to it so the calculation knows the discharge polarity. All
             // later measurements inherit both.
-            hbm_0_OHM_JS001Calculation.FindInput("waveform").Binding = "Current Through DUT";
-            hbm_0_OHM_JS001Calculation.FindInput("signedVoltage").Binding = "Signed Voltage";
-            elementList.Add(hbm_0_OHM_JS001Calculation);
+            hbmCalculation.FindInput("waveform").Binding = "Current Through DUT";
+            hbmCalculation.FindInput("signedVoltage").Binding = "Signed Voltage";
+            elementList.Add(hbmCalculation);
 
             // The measurement groups are appended after the core calculation. Each one reads the
             // calculation output by name.
@@ -593,11 +593,11 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
             // derivation offset. For example, a peak at 8 ns with a 2 ns offset gives 10 ns.
             // PeakCurrentDerivationOffsetTimeKey is the same key fed in as an initial input, so
             // both sides must keep the identical string.
-            var edo = new Add();
-            edo.Output.Binding = IpsPlusDerivationOffsetTimeKey;
-            edo.FindInput("addend1").Binding = ipsTimeElement.Output.Binding;
-            edo.FindInput("addend2").Binding = PeakCurrentDerivationOffsetTimeKey;
-            elementList.Add(edo);
+            var ipsPlusDerivationOffsetTimeElement = new Add();
+            ipsPlusDerivationOffsetTimeElement.Output.Binding = IpsPlusDerivationOffsetTimeKey;
+            ipsPlusDerivationOffsetTimeElement.FindInput("addend1").Binding = ipsTimeElement.Output.Binding;
+            ipsPlusDerivationOffsetTimeElement.FindInput("addend2").Binding = PeakCurrentDerivationOffsetTimeKey;
+            elementList.Add(ipsPlusDerivationOffsetTimeElement);
 
             elementList.AddRange(ExtractHBM0OhmJS001StandardPropertyAndOutputIt<double>(new HBM0OhmJS001TotalRingPercentValue(),
                 TotalRingPercentValueKey));
@@ -683,8 +683,8 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             // The absolute fitted polynomial is evaluated at the peak (Ips) time, so the left end of the
             // fitted line and of both ring lines sits there. The right end sits at the
-            // derivation-offset time from edo. All three line segments share these two abscissas,
-            // so they stay parallel on the chart.
+            // derivation-offset time from ipsPlusDerivationOffsetTimeElement. All three line
+            // segments share these two abscissas, so they stay parallel on the chart.
             var ipsLSFitValueElement = new EvaluateFifthDegreePolynomial();
             ipsLSFitValueElement.Output.Binding = "Ips Time Least Squares Fit Value";
             ipsLSFitValueElement.FindInput("value").Binding = ipsTimeElement.Output.Binding;
@@ -712,13 +712,13 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var ipsPlusDerivationOffsetTimeLSFitValueElement = new EvaluateFifthDegreePolynomial();
             ipsPlusDerivationOffsetTimeLSFitValueElement.Output.Binding = "Ips+DerivationOffset Time Least Squares Fit Value";
-            ipsPlusDerivationOffsetTimeLSFitValueElement.FindInput("value").Binding = edo.Output.Binding;
+            ipsPlusDerivationOffsetTimeLSFitValueElement.FindInput("value").Binding = ipsPlusDerivationOffsetTimeElement.Output.Binding;
             ipsPlusDerivationOffsetTimeLSFitValueElement.FindInput("fifthDegreePolynomial").Binding = AbsoluteIpsPolynomialKey;
             elementList.Add(ipsPlusDerivationOffsetTimeLSFitValueElement);
 
             var ipsPlusDerivationOffsetTimeDataPointAbsoluteElement = new CreateDataPoint();
             ipsPlusDerivationOffsetTimeDataPointAbsoluteElement.Output.Binding = "Ips+DerivationOffset Least Squares Fit DataPoint Absolute";
-            ipsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = edo.Output.Binding;
+            ipsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = ipsPlusDerivationOffsetTimeElement.Output.Binding;
             ipsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("ordinateValue").Binding = ipsPlusDerivationOffsetTimeLSFitValueElement.Output.Binding;
             elementList.Add(ipsPlusDerivationOffsetTimeDataPointAbsoluteElement);
 
@@ -773,7 +773,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var positiveRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement = new CreateDataPoint();
             positiveRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.Output.Binding = "Ips+DerivationOffset Time Positive Ring DataPoint Absolute";
-            positiveRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = edo.Output.Binding;
+            positiveRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = ipsPlusDerivationOffsetTimeElement.Output.Binding;
             positiveRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("ordinateValue").Binding = positiveRingIpsPlusDerivationOffsetTimeElement.Output.Binding;
             elementList.Add(positiveRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement);
 
@@ -822,7 +822,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM0OhmJS001
 
             var negativeRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement = new CreateDataPoint();
             negativeRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.Output.Binding = "Ips+DerivationOffset Time Negative Ring DataPoint Absolute";
-            negativeRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = edo.Output.Binding;
+            negativeRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("abscissaValue").Binding = ipsPlusDerivationOffsetTimeElement.Output.Binding;
             negativeRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement.FindInput("ordinateValue").Binding = negativeRingIpsPlusDerivationOffsetTimeElement.Output.Binding;
             elementList.Add(negativeRingIpsPlusDerivationOffsetTimeDataPointAbsoluteElement);
 

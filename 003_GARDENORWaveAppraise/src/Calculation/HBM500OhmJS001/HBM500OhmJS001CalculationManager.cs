@@ -109,7 +109,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM500OhmJS001
         {
             // Empty context, so every output and annotation added here uses the default context
             // name.
-            var signedAppender = string.Empty;
+            var context = string.Empty;
             
             var bucketGroups = new List<BucketGroup>(base.GeneratePipelineBucketGroups());
 
@@ -135,7 +135,7 @@ namespace GARDENOR.WaveAppraise.Calculation.HBM500OhmJS001
 
             // Must run after the buckets are found and before they are returned, since it adds the
             // annotations and outputs to them.
-            PopulateWaveformAndMeasurementBuckets(waveformBucket, measurementsBucket, propertiesBucket, signedAppender);
+            PopulateWaveformAndMeasurementBuckets(waveformBucket, measurementsBucket, propertiesBucket, context);
 
             return bucketGroups;
         }
