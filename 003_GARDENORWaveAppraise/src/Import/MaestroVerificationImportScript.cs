@@ -395,19 +395,19 @@ namespace GARDENOR.WaveAppraise.Import
 
             if (typeOfWaveform != WaveformType.Unknown)
             {
-                string dutTypeToken = string.Empty;
+                string voltageToken = string.Empty;
                 string currentProbeToken = string.Empty;
 
                 // Expected name layout is Type_Target_Voltage_Probe[_Sequence], e.g.
                 // "HBM_Short_2000_CT1_3.csv" gives HBM, "Short", 2000 V, CT1 and pulse number 3.
                 // Indexes 1 to 3 are read without a length check.
                 dutTypeString = split[1];
-                dutTypeToken = split[2];
+                voltageToken = split[2];
                 currentProbeToken = split[3];
 
-                // The token named for the target actually holds the voltage. It is read with the
-                // invariant culture, so a decimal point parses the same as in the CSV data.
-                voltage = Double.Parse(dutTypeToken, CultureInfo.InvariantCulture);
+                // The voltage token is read with the invariant culture, so a decimal point parses
+                // the same as in the CSV data.
+                voltage = Double.Parse(voltageToken, CultureInfo.InvariantCulture);
 
                 if (currentProbeToken.Equals("CT1", StringComparison.InvariantCultureIgnoreCase))
                 {

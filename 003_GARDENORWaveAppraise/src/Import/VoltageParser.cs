@@ -23,9 +23,9 @@ namespace GARDENOR.WaveAppraise.Import
 		{
 			if (!string.IsNullOrWhiteSpace(voltageRegularExpressions))
 			{
-				using (var ms = new StringReader(voltageRegularExpressions))
+				using (var reader = new StringReader(voltageRegularExpressions))
 				{
-					var line = ms.ReadLine();
+					var line = reader.ReadLine();
 					while (line != null)
 					{
 						// A line that fails to compile is logged and skipped, so one bad pattern
@@ -46,7 +46,7 @@ namespace GARDENOR.WaveAppraise.Import
 						{
 							Logger.Warn("An unexpected exception occurred while parsing the Regex expression '" + line + "', it will be skipped.", e);
 						}
-						line = ms.ReadLine();
+						line = reader.ReadLine();
 					}
 				}
 			}
