@@ -23,7 +23,7 @@ namespace GARDENOR.WaveAppraise.Model
                 // The most common attenuation and probe are counted over the waveforms that
                 // imported, so a failed file cannot tip the choice.
                 var importedWaveforms = individualWaveforms.Where(iw => iw != null && iw.Exception == null).ToList();
-                var attenuationFrequency = FindMostCommonAttenuatorValue(importedWaveforms);
+                var mostCommonAttenuation = FindMostCommonAttenuatorValue(importedWaveforms);
                 var currentProbeType = FindMostCommonCurrentProbeType(importedWaveforms);
                 var processedWaveforms = new List<ImportedWaveform>();
                 foreach (var individualWaveform in individualWaveforms)
@@ -32,7 +32,7 @@ namespace GARDENOR.WaveAppraise.Model
                     {
                         // Waveforms already at the target attenuation and probe are added as they
                         // are, without being copied or rescaled.
-                        if (individualWaveform.Attenuation == attenuationFrequency && individualWaveform.CurrentProbe == currentProbeType)
+                        if (individualWaveform.Attenuation == mostCommonAttenuation && individualWaveform.CurrentProbe == currentProbeType)
                         {
                             processedWaveforms.Add(individualWaveform);
                             continue;
@@ -40,9 +40,9 @@ namespace GARDENOR.WaveAppraise.Model
 
                         // Determine scaling factors
                         var attenuationScalingFactor = 1.0;
-                        if (individualWaveform.Attenuation != attenuationFrequency)
+                        if (individualWaveform.Attenuation != mostCommonAttenuation)
                         {
-                            var averageAttenuatorDecibel = new Decibel(attenuationFrequency);
+                            var averageAttenuatorDecibel = new Decibel(mostCommonAttenuation);
                             var averageAttenuatorVoltageRatio = Decibel.ConvertToVoltageRatio(averageAttenuatorDecibel);
                             var waveformAttenuatorDecibel = new Decibel(individualWaveform.Attenuation);
                             var waveformAttenuatorVoltageRatio = Decibel.ConvertToVoltageRatio(waveformAttenuatorDecibel);
@@ -97,7 +97,7 @@ namespace GARDENOR.WaveAppraise.Model
                         // remaining details are carried over from the source.
                         var scaledWaveform = new ImportedWaveform(scaledRawWaveform, individualWaveform.FullPathName, individualWaveform.ArchiveFullPathName)
                             {
-                                Attenuation = attenuationFrequency,
+                                Attenuation = mostCommonAttenuation,
                                 CurrentProbe = currentProbeType,
                                 Date = individualWaveform.Date,
                                 DUT = individualWaveform.DUT,
@@ -146,7 +146,7 @@ namespace GARDENOR.WaveAppraise.Model
                     // is left empty because no single file backs the average.
                     var averageImportedWaveform = new ImportedWaveform(averageRawWaveform, "Average of " + processedWaveforms.Count() + " Waveforms", string.Empty)
                         {
-                            Attenuation = attenuationFrequency,
+                            Attenuation = mostCommonAttenuation,
                             CurrentProbe = processedWaveforms.All(siw => siw.CurrentProbe == currentProbe) ? currentProbe : default(CurrentProbeType),
                             Date = processedWaveforms.All(siw => siw.Date == date) ? date : default(DateTime),
                             DUT = processedWaveforms.All(siw => siw.DUT == dut) ? dut : default(DUTType),
@@ -341,7 +341,7 @@ namespace GARDENOR.WaveAppraise.Model
             if (minTime != null && maxTime != null && fastestWaveform != null)
             {
                 // Create the time slots
-                var fastestSamplingRate = 1.0 / SamplingFrequency.SamplingFrequencyStatic(fastestWaveform);
+                var fastestSamplingPeriod = 1.0 / SamplingFrequency.SamplingFrequencyStatic(fastestWaveform);
                 var timeSlotIndex = 0.0;
                 double currentTimeSlot;
                 do
@@ -349,7 +349,7 @@ namespace GARDENOR.WaveAppraise.Model
                     // Slots are multiples of the index times the period, measured from the
                     // earliest start across all waveforms. This avoids accumulating repeated
                     // additions.
-                    currentTimeSlot = minTime.Value + (timeSlotIndex * fastestSamplingRate);
+                    currentTimeSlot = minTime.Value + (timeSlotIndex * fastestSamplingPeriod);
                     // Rounding to 13 decimals by default merges slot times that differ only by
                     // floating-point error, so nearby keys collapse into one.
                     var timeSlotRounded = Math.Round(currentTimeSlot, timeRoundingDecimals, MidpointRounding.AwayFromZero);
