@@ -141,9 +141,9 @@ namespace GARDENOR.WaveAppraise
             // dialog shows nothing.
             if (this.mainVM.DialogVM != null)
             {
-                DialogWindow DialogWindow = new DialogWindow(this);
+                DialogWindow dialogWindow = new DialogWindow(this);
                 
-                DialogWindow.DataContext = this.mainVM.DialogVM;
+                dialogWindow.DataContext = this.mainVM.DialogVM;
 
                 if (!this.mainVM.DialogVM.Completed)
                 {
@@ -153,11 +153,11 @@ namespace GARDENOR.WaveAppraise
                         // leaves the dialog modeless.
                         if (this.mainVM.DialogVM.ShowAsDialog)
                         {
-                            DialogWindow.ShowDialog();
+                            dialogWindow.ShowDialog();
                         }
                         else
                         {
-                            DialogWindow.Show();
+                            dialogWindow.Show();
                         }
                     }
                     catch (Exception ex)
