@@ -379,8 +379,7 @@ namespace GARDENOR.WaveAppraise.Export
 					xmlDocument.Save(localStringWriter);
 
 					xmlWriter.Flush();
-					string xmlAsString = localStringWriter.GetStringBuilder().ToString();
-					return xmlAsString;
+					return localStringWriter.GetStringBuilder().ToString();
 				}
 			}
 			finally
