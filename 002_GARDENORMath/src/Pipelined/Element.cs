@@ -50,20 +50,20 @@ namespace GARDENOR.Math.Pipelined
 
                 if (!string.IsNullOrWhiteSpace(explicitBindingName))
                 {
-                    string testBind = info.Name;
-                    string testDesc = string.Empty;
+                    string siteDisplayName = info.Name;
+                    string siteDescription = string.Empty;
                     string[] opts = explicitBindingName.Split('|');
                     if (opts.Length == 2)
                     {
-                        testBind = opts[0];
-                        testDesc = opts[1];
+                        siteDisplayName = opts[0];
+                        siteDescription = opts[1];
                     }
                     else
                     {
-                        testDesc = explicitBindingName;
+                        siteDescription = explicitBindingName;
                     }
 
-                    inputs.Add(new BindingSite(info, testBind, testDesc));
+                    inputs.Add(new BindingSite(info, siteDisplayName, siteDescription));
                 }
                 else
                 {

@@ -268,21 +268,21 @@ namespace GARDENOR.Math.Pipelined
         /// <summary>
         /// Applies the functions left to right: Compose([f, g])(x) is g(f(x)).
         /// </summary>
-        public static Func<T, T> Compose<T>(this Func<T, T>[] a)
+        public static Func<T, T> Compose<T>(this Func<T, T>[] functions)
         {
-            if (a.Length == 0)
+            if (functions.Length == 0)
             {
                 return new Func<T, T>((o) => o);
             }
 
-            Func<T, T> ret = a[0];
-            for (int i = 1; i < a.Length; i++)
+            Func<T, T> ret = functions[0];
+            for (int i = 1; i < functions.Length; i++)
             {
                 // Copies the loop variable and the previous function so that each lambda captures
                 // its own values.
                 int indx = i;
                 Func<T, T> cont = ret;
-                ret = new Func<T, T>((p) => a[indx].Invoke(cont.Invoke(p)));
+                ret = new Func<T, T>((p) => functions[indx].Invoke(cont.Invoke(p)));
             }
 
             return ret;

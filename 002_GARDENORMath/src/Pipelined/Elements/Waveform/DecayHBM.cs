@@ -18,21 +18,21 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             double decayTime = 0;
             double decayFinalTime;
             double target = peakCurrent * .36788;
-            bool flag = false;
+            bool crossingFound = false;
             List<Tuple<double, double>> StartPoints = new List<Tuple<double, double>>();
             foreach (Tuple<double, double> datapoint in input.DataPoints)
             {
                 // Only the first sample after timeMax that is below the target is recorded.
-                if (datapoint.Item1 > timeMax && target > datapoint.Item2 && !flag)
+                if (datapoint.Item1 > timeMax && target > datapoint.Item2 && !crossingFound)
                 {
-                    flag = true;
+                    crossingFound = true;
                     thresholdPosition = position;
                     StartPoints.Add(new Tuple<double, double>(datapoint.Item1, datapoint.Item2));
                 }
                 position += 1;
             }
 
-            flag = false;
+            crossingFound = false;
 
             // Returns 0 when no sample after timeMax drops below the target.
             if (thresholdPosition == 0)

@@ -23,7 +23,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             double finalTarget;
             double initialTime;
             double finalTime;
-            bool flag = false;
+            bool crossingFound = false;
             initialTarget = ips * 0.1;
             finalTarget = ips * 0.9;
             List<Tuple<double, double>> initialStartPoints = new List<Tuple<double, double>>();
@@ -32,16 +32,16 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             {
                 // Records only the first sample above 10%; thresholdPosition stays 0 when none is
                 // above it.
-                if (initialTarget < datapoint.Item2 && !flag)
+                if (initialTarget < datapoint.Item2 && !crossingFound)
                 {
-                    flag = true;
+                    crossingFound = true;
                     thresholdPosition = position;
                     initialStartPoints.Add(new Tuple<double, double>(datapoint.Item1, datapoint.Item2));
                 }
                 position += 1;
             }
 
-            flag = false;
+            crossingFound = false;
             // A crossing at index 0 has no predecessor to interpolate from, so no crossing at all
             // and a crossing at the very first sample both give 0.
             if (thresholdPosition > 0 && input.DataPoints.ElementAtOrDefault(thresholdPosition - 1) != null)
@@ -57,16 +57,16 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             position = 0;
             foreach (Tuple<double, double> datapoint in input.DataPoints)
             {
-                if (finalTarget < datapoint.Item2 && !flag)
+                if (finalTarget < datapoint.Item2 && !crossingFound)
                 {
-                    flag = true;
+                    crossingFound = true;
                     thresholdPosition = position;
                     finalStartPoints.Add(new Tuple<double, double>(datapoint.Item1, datapoint.Item2));
                 }
                 position += 1;
             }
 
-            flag = false;
+            crossingFound = false;
 
             // Returns 0 when no sample rises above 90%, as for the 10% step.
             if (thresholdPosition == 0)
