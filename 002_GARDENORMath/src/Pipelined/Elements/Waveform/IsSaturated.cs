@@ -16,8 +16,8 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             double leftBoundary = (boundary1 < boundary2 ? boundary1 : boundary2);
             double rightBoundary = (boundary1 >= boundary2 ? boundary1 : boundary2);
 
-            double maximum = Double.MaxValue;
-            double minimum = Double.MinValue;
+            double minimum = Double.MaxValue;
+            double maximum = Double.MinValue;
             double? previousValue = null;
             foreach (Tuple<double, double> dataPoint in input.DataPoints)
             {
@@ -39,15 +39,15 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
                     }
                 }
 
-                // Despite the names, maximum ends up holding the smallest Y and minimum the
-                // largest Y of the whole waveform; between them they cover both extremes.
-                maximum = System.Math.Min(dataPoint.Item2, maximum);
-                minimum = System.Math.Max(dataPoint.Item2, minimum);
+                // minimum and maximum track the smallest and the largest Y of the whole
+                // waveform.
+                minimum = System.Math.Min(dataPoint.Item2, minimum);
+                maximum = System.Math.Max(dataPoint.Item2, maximum);
             }
 
             if (previousValue != null)
             {
-                return (previousValue == maximum || previousValue == minimum);
+                return (previousValue == minimum || previousValue == maximum);
             }
             else
             {

@@ -29,19 +29,19 @@ namespace GARDENOR.Math.Pipelined.Elements.Waveform
             for (int fromIndex = 0; fromIndex < CurrentDataPoints.Length;/*No u.p here*/)
             {
                 double startingTime = CurrentDataPoints[fromIndex].Item1;
-                int toIndex = 0;
+                int sampleCount = 0;
                 double total = 0;
                 // Each window starts at its first sample and includes every sample up to
                 // sliceLengthSeconds later, both ends included.
                 while (fromIndex < CurrentDataPoints.Length && CurrentDataPoints[fromIndex].Item1 - startingTime <= absSliceLengthSeconds)
                 {
-                    ++toIndex;
+                    ++sampleCount;
                     total += CurrentDataPoints[fromIndex].Item2;
                     ++fromIndex;
                 }
 
                 // Take one from the end
-                double sliceValue = total / toIndex;
+                double sliceValue = total / sampleCount;
                 // Each point is placed half a window before the window's last sample, e.g. a 10 ns
                 // window ending at 30 ns is placed at 25 ns.
                 double halfmark = (CurrentDataPoints[fromIndex - 1].Item1 - halfSliceLengthSeconds);
