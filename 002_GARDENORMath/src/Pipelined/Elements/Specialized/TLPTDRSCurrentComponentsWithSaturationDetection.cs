@@ -20,7 +20,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Specialized
             double signedTLPPulseVoltage)
         {
             // Items 3 and 4 are the main and delayed current averages.
-            var correctedComponents = TLPTDRSDataPointWithSaturationDetection.CalculateTLPCurrentTDRSDataPointComponentsWithSaturationDetection(voltageWaveform, currentWaveform, measurementWindowStart, measurementWindowStop, voltageWaveformEdgeSeparation, currentWaveformEdgeSeparation, voltageWaveformPercentOfScopeVerticalRange, currentWaveformPercentOfScopeVerticalRange, signedTLPPulseVoltage);
+            var correctedComponents = TLPTDRSDataPointWithSaturationDetection.CalculateTLPTDRSDataPointComponentsWithSaturationDetection(voltageWaveform, currentWaveform, measurementWindowStart, measurementWindowStop, voltageWaveformEdgeSeparation, currentWaveformEdgeSeparation, voltageWaveformPercentOfScopeVerticalRange, currentWaveformPercentOfScopeVerticalRange, signedTLPPulseVoltage);
             return new DataTypes.DataPoint(correctedComponents.Item3, correctedComponents.Item4);
         }
     }

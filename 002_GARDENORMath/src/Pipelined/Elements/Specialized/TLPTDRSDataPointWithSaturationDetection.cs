@@ -20,7 +20,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Specialized
             double currentWaveformPercentOfScopeVerticalRange,
             double signedTLPPulseVoltage)
         {
-            var correctedComponents = CalculateTLPCurrentTDRSDataPointComponentsWithSaturationDetection(voltageWaveform, currentWaveform, measurementWindowStart, measurementWindowStop, voltageWaveformEdgeSeparation, currentWaveformEdgeSeparation, voltageWaveformPercentOfScopeVerticalRange, currentWaveformPercentOfScopeVerticalRange, signedTLPPulseVoltage);
+            var correctedComponents = CalculateTLPTDRSDataPointComponentsWithSaturationDetection(voltageWaveform, currentWaveform, measurementWindowStart, measurementWindowStop, voltageWaveformEdgeSeparation, currentWaveformEdgeSeparation, voltageWaveformPercentOfScopeVerticalRange, currentWaveformPercentOfScopeVerticalRange, signedTLPPulseVoltage);
             // Voltage and current are each the sum of their two components.
             return new DataTypes.DataPoint(correctedComponents.Item1 + correctedComponents.Item2, correctedComponents.Item3 + correctedComponents.Item4);
         }
@@ -29,7 +29,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Specialized
         /// Returns (voltage main, voltage delayed, current main, current delayed); callers unpack
         /// by position.
         /// </summary>
-        internal static Tuple<double, double, double, double> CalculateTLPCurrentTDRSDataPointComponentsWithSaturationDetection(DataTypes.Waveform voltageWaveform, DataTypes.Waveform currentWaveform, double measurementWindowStart, double measurementWindowStop, double voltageWaveformEdgeSeparation, double currentWaveformEdgeSeparation, double voltageWaveformPercentOfScopeVerticalRange, double currentWaveformPercentOfScopeVerticalRange, double signedTLPPulseVoltage)
+        internal static Tuple<double, double, double, double> CalculateTLPTDRSDataPointComponentsWithSaturationDetection(DataTypes.Waveform voltageWaveform, DataTypes.Waveform currentWaveform, double measurementWindowStart, double measurementWindowStop, double voltageWaveformEdgeSeparation, double currentWaveformEdgeSeparation, double voltageWaveformPercentOfScopeVerticalRange, double currentWaveformPercentOfScopeVerticalRange, double signedTLPPulseVoltage)
         {
             const double kDefaultPercentToBeDeclaredSaturated = 0.85;
             // Saturation here is only a range check, strictly above the threshold, with no

@@ -19,7 +19,7 @@ namespace GARDENOR.Math.Pipelined.Elements.Specialized
             double signedTLPPulseVoltage)
         {
             // Items 1 and 2 are the main and delayed voltage averages.
-            var correctedComponents = TLPTDRSDataPointWithSaturationDetection.CalculateTLPCurrentTDRSDataPointComponentsWithSaturationDetection(voltageWaveform, currentWaveform, measurementWindowStart, measurementWindowStop, voltageWaveformEdgeSeparation, currentWaveformEdgeSeparation, voltageWaveformPercentOfScopeVerticalRange, currentWaveformPercentOfScopeVerticalRange, signedTLPPulseVoltage);
+            var correctedComponents = TLPTDRSDataPointWithSaturationDetection.CalculateTLPTDRSDataPointComponentsWithSaturationDetection(voltageWaveform, currentWaveform, measurementWindowStart, measurementWindowStop, voltageWaveformEdgeSeparation, currentWaveformEdgeSeparation, voltageWaveformPercentOfScopeVerticalRange, currentWaveformPercentOfScopeVerticalRange, signedTLPPulseVoltage);
             return new DataTypes.DataPoint(correctedComponents.Item1, correctedComponents.Item2);
         }
     }
