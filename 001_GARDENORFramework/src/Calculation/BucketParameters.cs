@@ -163,7 +163,7 @@ namespace GARDENOR.Framework.Calculation
 
 
                     //By Name, sort by bucket parameter name
-                    var nameResult = string.Compare(this.Name, ((BucketParameters)obj).Name);
+                    var nameResult = string.Compare(this.Name, otherBucketParameters.Name);
                     return nameResult != 0 ? nameResult : 1;
                 }
                 else

@@ -231,9 +231,8 @@ namespace GARDENOR.Framework.Calculation.View
         {
             try
             {
-                // The cast goes through object because EventArgs cannot be cast straight to
-                // DataPointClickedEventArgs. If the cast fails, the catch below only logs it.
-                DataPointClickedEventArgs dpcea = (DataPointClickedEventArgs)(object)ea;
+                // If the cast fails, the catch below only logs it.
+                DataPointClickedEventArgs dpcea = (DataPointClickedEventArgs)ea;
 
                 // The output is found by matching the series instance, so the clicked series must
                 // still be in _OutputSeriesKVPs.

@@ -209,7 +209,7 @@ namespace GARDENOR.Framework.Calculation.View
                         initialSeries = outputSeries;
                         // The initial result is drawn opaque green and four times thicker, and is
                         // left out of the order-based recolouring later.
-                        initialSeries.Brush = new SolidColorBrush(Color.FromArgb((byte)255, (byte)0, (byte)255, (byte)0));
+                        initialSeries.Brush = new SolidColorBrush(Color.FromArgb(255, 0, 255, 0));
                         outputSeries.Thickness = 8.0;
                     }
                     else

@@ -224,7 +224,7 @@ namespace GARDENOR.Framework.Units.View
 
         private static String GenerateDisplayValue(SINumberTextBox<T> sinc)
         {
-            return SINumber.GenerateDisplayValue((double)Convert.ToDouble(sinc.Value),
+            return SINumber.GenerateDisplayValue(Convert.ToDouble(sinc.Value),
                                                   sinc.SIUnit,
                                                   sinc.AutoScaleDisplayPower,
                                                   sinc.DisplayPower, 

@@ -24,7 +24,7 @@ namespace GARDENOR.Framework.Units.View
             ValidationResult result = new ValidationResult(true, null);
             // Non-string input is turned into text with ToString, so a null value throws a
             // NullReferenceException here, which the catch below does not handle.
-            string sinumberValue = value is String ? value as String : (value as Object).ToString();
+            string sinumberValue = value is String ? value as String : value.ToString();
             try {
                 Tuple<double, int, SIUnitType> parseResults = SINumber.ParseParts(sinumberValue);
 
