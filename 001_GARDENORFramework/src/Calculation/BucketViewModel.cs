@@ -555,8 +555,7 @@ namespace GARDENOR.Framework.Calculation
         /// </summary>
         public BitmapSource SaveAsBitmapSource()
         {
-            var bitmap = CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock) : null;
-            return bitmap;
+            return CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock) : null;
         }
 
         public BitmapSource SaveAsBitmapSource(double width, double height)
@@ -566,8 +565,7 @@ namespace GARDENOR.Framework.Calculation
             width = System.Math.Max(width, 100);
             height = System.Math.Max(height, 100);
 
-            var bitmap = CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock, width, height) : null;
-            return bitmap;
+            return CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock, width, height) : null;
         }
 
         private static BitmapSource SaveAsBitmapSource(XamDock dock)

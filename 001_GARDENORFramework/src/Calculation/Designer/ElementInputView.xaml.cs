@@ -53,8 +53,7 @@ namespace GARDENOR.Framework.Calculation.Designer
 
                                 // The point is made relative to the ElementView, so adding the
                                 // element's Position gives canvas coordinates.
-                                var output = InputNodeConnector.TransformToVisual(elementView as ElementView).Transform(new Point(x, y));
-                                return output;
+                                return InputNodeConnector.TransformToVisual(elementView as ElementView).Transform(new Point(x, y));
                             }
 
                             return new Point();                                                  

@@ -697,14 +697,12 @@ namespace GARDENOR.Framework.Calculation.View
                     // maxToTest is paired with pixel 0 (top) and minToTest with the viewport
                     // height (bottom), so larger values sit higher. In the 50..100 example with a
                     // height of 300, the value 75 maps to 150.
-                    double value = DoubleRangeExtensions.EquivalentValueInNewRange(
+                    return DoubleRangeExtensions.EquivalentValueInNewRange(
                         yValue,
                         maxToTest,
                         minToTest,
                         0,
                         sizeInPixels.Height);
-
-                    return value;
                 }
             }
         }

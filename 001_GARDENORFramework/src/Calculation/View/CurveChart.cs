@@ -38,7 +38,7 @@ namespace GARDENOR.Framework.Calculation.View
             }
 
 
-            var visibleOutputDataKVPs = dataContext.OutputData.Where(bop => { var kvp = bop; return kvp.Value.IsVisible; }).ToList();
+            var visibleOutputDataKVPs = dataContext.OutputData.Where(bop => bop.Value.IsVisible).ToList();
 
 
             // With persistence allowed and nothing visible, the method returns before the extents
@@ -240,7 +240,7 @@ namespace GARDENOR.Framework.Calculation.View
 
                 if (dataContext.BucketParameters.BucketParametersType == BucketParametersType.DataPointHistory)
                 {
-                    IDictionary<int, object> dataHistory = dataContext.OutputData[outputName].DataHistory; ;
+                    IDictionary<int, object> dataHistory = dataContext.OutputData[outputName].DataHistory;
 
                     // Points are matched by exact double equality on X and Y. If several history
                     // entries share a point, the first one's key is used.

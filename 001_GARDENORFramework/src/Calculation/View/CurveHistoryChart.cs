@@ -325,8 +325,7 @@ namespace GARDENOR.Framework.Calculation.View
                 var dpcea = (DataPointClickedEventArgs)ea;
                 // The clicked series is found by reference, since the cursor manager reports the
                 // series object, not its name.
-                var kvps = _OutputSeriesKVPs.First(okvp => object.ReferenceEquals(okvp.Value, dpcea.Series));
-                var outputName = kvps.Key;
+                var outputName = _OutputSeriesKVPs.First(okvp => object.ReferenceEquals(okvp.Value, dpcea.Series)).Key;
                 if (dataContext.BucketParameters.BucketParametersType == BucketParametersType.WaveformHistory ||
                     dataContext.BucketParameters.BucketParametersType == BucketParametersType.CurveHistory)
                 {
