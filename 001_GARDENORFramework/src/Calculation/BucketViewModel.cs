@@ -318,7 +318,7 @@ namespace GARDENOR.Framework.Calculation
                 var needSecondaryAxis = unorderedData.Any(odts => odts.Value.Item2.XAxisRank == AxisRank.Primary) && unorderedData.Any(odts => odts.Value.Item2.XAxisRank == AxisRank.Secondary);
                 foreach (var odts in unorderedData)
                 {
-                    var outputData2 = odts.Value.Item1;
+                    var bucketOutputData = odts.Value.Item1;
                     var outputParameters = odts.Value.Item2;
 
                     if (isWaveform)
@@ -327,9 +327,9 @@ namespace GARDENOR.Framework.Calculation
                         {
                             // The Y axis title is taken from the first history entry of each
                             // output. With several outputs, the last one processed sets the title.
-                            var yAxis = outputData2.DataHistory.First().Value as Waveform;
+                            var firstWaveform = bucketOutputData.DataHistory.First().Value as Waveform;
                             var axis = (Microsoft.Office.Interop.Excel.Axis)chart.Axes(Microsoft.Office.Interop.Excel.XlAxisType.xlValue, Microsoft.Office.Interop.Excel.XlAxisGroup.xlPrimary);
-                            axis.AxisTitle.Text = yAxis.Item2AxisType == AxisType.Voltage ? "Voltage" : "Current";
+                            axis.AxisTitle.Text = firstWaveform.Item2AxisType == AxisType.Voltage ? "Voltage" : "Current";
                         }
                     }
 
@@ -339,7 +339,7 @@ namespace GARDENOR.Framework.Calculation
                     if (bucketParameters.BucketParametersType == BucketParametersType.DataPointHistory)
                     {
                         var dataPoints = new List<Tuple<double, double>>();
-                        foreach (var eventNumberDataPair in outputData2.DataHistory)
+                        foreach (var eventNumberDataPair in bucketOutputData.DataHistory)
                         {
                             var dataPoint = (DataPoint)eventNumberDataPair.Value;
                             dataPoints.Add(new Tuple<double, double>(dataPoint.X, dataPoint.Y));
@@ -350,7 +350,7 @@ namespace GARDENOR.Framework.Calculation
                     }
                     else
                     {
-                        foreach (var eventNumberDataPair in outputData2.DataHistory)
+                        foreach (var eventNumberDataPair in bucketOutputData.DataHistory)
                         {
                             ExcelExtensions.SetValueForCell(outputParameters.NameAbbreviated, 0, column, dataWorksheet);
                             column = WriteExcelDataPointsAndAddSeries(outputParameters, eventNumberDataPair.Key, eventNumberDataPair.Value, column, dataWorksheet, chart, workbook);

@@ -297,9 +297,9 @@ namespace GARDENOR.Framework.Calculation
                 // History buckets are the only reason to keep values from earlier events.
                 foreach (BucketGroup bg in BucketGroups)
                 {
-                    foreach (ValueHistoryBucket caseInstance in bg.Buckets.Where(b => b is ValueHistoryBucket))
+                    foreach (ValueHistoryBucket historyBucket in bg.Buckets.Where(b => b is ValueHistoryBucket))
                     {
-                        foreach (var output in caseInstance.Outputs)
+                        foreach (var output in historyBucket.Outputs)
                         {
                             ExistingHistoryOutputs.Add(output.Name);
                         }

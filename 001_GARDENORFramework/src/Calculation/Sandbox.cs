@@ -478,79 +478,79 @@ namespace GARDENOR.Framework.Calculation
 
 				// This index must stay below outputElementCount. That holds only because the
 				// element list holds no bucket groups yet and the count was raised by one above.
-				Tuple<int, int> c_r = DetermineBucketRowAndColumn(cmgr.BucketGroups.Count, outputElementCount);
+				Tuple<int, int> rowAndColumn = DetermineBucketRowAndColumn(cmgr.BucketGroups.Count, outputElementCount);
 
-				BucketGroup biggie = new BucketGroup()
+				BucketGroup bucketGroup = new BucketGroup()
 					{
-					Row = c_r.Item1,
-					Column = c_r.Item2,
+					Row = rowAndColumn.Item1,
+					Column = rowAndColumn.Item2,
 					Name = "Values"
 					};
 
 				ValueHistoryBucket vhBucket = new ValueHistoryBucket() { Name = "Values" };
-				biggie.AddBucket(vhBucket);
+				bucketGroup.AddBucket(vhBucket);
 
-				foreach ( OutputElementBase so in valueElements )
+				foreach ( OutputElementBase valueElement in valueElements )
 					{
 					vhBucket.AddOutput(
 						new OutputParameters()
 							{
-							Name = so.Output.Binding,
-							OutputType = so.GetOutputType().AssemblyQualifiedName,
+							Name = valueElement.Output.Binding,
+							OutputType = valueElement.GetOutputType().AssemblyQualifiedName,
 							ContextName = "Sandbox"
 							});
 					}
 
-				cmgr.AddBucketGroup(biggie);
+				cmgr.AddBucketGroup(bucketGroup);
 				}
 
 			outputElements.Sort((so1, so2) => so1.Output.Binding.CompareTo(so2.Output.Binding));
 
-			foreach ( OutputElementBase so in outputElements )
+			foreach ( OutputElementBase outputElement in outputElements )
 				{
-				Tuple<int, int> c_r = DetermineBucketRowAndColumn(cmgr.BucketGroups.Count, outputElementCount);
+				Tuple<int, int> rowAndColumn = DetermineBucketRowAndColumn(cmgr.BucketGroups.Count, outputElementCount);
 
 				Bucket bucket = null;
-				if ( so is OutputElement<Curve> )
+				if ( outputElement is OutputElement<Curve> )
 					{
-					var bk = new CurveHistoryBucket();
-					bk.SecondaryXAxis.IsVisible = false;
-					bk.SecondaryYAxis.IsVisible = false;
-					bucket = bk;
+					var curveHistoryBucket = new CurveHistoryBucket();
+					curveHistoryBucket.SecondaryXAxis.IsVisible = false;
+					curveHistoryBucket.SecondaryYAxis.IsVisible = false;
+					bucket = curveHistoryBucket;
 					}
-				else if ( so is OutputElement<DataPoint> )
+				else if ( outputElement is OutputElement<DataPoint> )
 					{
 					bucket = new DataPointHistoryBucket();
 					}
-				else if ( so is OutputElement<Waveform> )
+				else if ( outputElement is OutputElement<Waveform> )
 					{
-					WaveformHistoryBucket vhOutElem = new WaveformHistoryBucket();
-					vhOutElem.PrimaryXAxis.AxisType = AxisType.FrameRelative;
-					vhOutElem.SecondaryXAxis.IsVisible = false;
-					vhOutElem.SecondaryYAxis.IsVisible = false;
-					bucket = vhOutElem;
+					WaveformHistoryBucket waveformHistoryBucket = new WaveformHistoryBucket();
+					waveformHistoryBucket.PrimaryXAxis.AxisType = AxisType.FrameRelative;
+					waveformHistoryBucket.SecondaryXAxis.IsVisible = false;
+					waveformHistoryBucket.SecondaryYAxis.IsVisible = false;
+					bucket = waveformHistoryBucket;
 					}
 				else
-					throw new NotImplementedException("Auto-creating a Bucket for this type hasn't been implemented yet: " + so.GetOutputType().AssemblyQualifiedName);
+					throw new NotImplementedException("Auto-creating a Bucket for this type hasn't been implemented yet: " + outputElement.GetOutputType().AssemblyQualifiedName);
 
 
-				BucketGroup biggie = new BucketGroup();
-				biggie.Row = c_r.Item1;
-				biggie.Column = c_r.Item2;
-				biggie.AddBucket(bucket);
-				bucket.Name = so.Output.Binding;
+				BucketGroup bucketGroup = new BucketGroup();
+				bucketGroup.Row = rowAndColumn.Item1;
+				bucketGroup.Column = rowAndColumn.Item2;
+				bucketGroup.AddBucket(bucket);
+				bucket.Name = outputElement.Output.Binding;
 
 				bucket.AddOutput(
 					new OutputParameters()
 						{
-						Name = so.Output.Binding,
-						OutputType = so.GetOutputType().AssemblyQualifiedName,
+						Name = outputElement.Output.Binding,
+						OutputType = outputElement.GetOutputType().AssemblyQualifiedName,
 						ContextName = "Sandbox",
 						XAxisRank = AxisRank.Primary,
 						YAxisRank = AxisRank.Primary
 						});
 
-				cmgr.AddBucketGroup(biggie);
+				cmgr.AddBucketGroup(bucketGroup);
 				}
 
 			CalculationManagerViewModel = new CalculationManagerViewModel(cmgr);

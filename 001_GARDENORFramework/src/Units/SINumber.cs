@@ -310,21 +310,21 @@ namespace GARDENOR.Framework.Units
             // splits into "1e-3" and "V".
             var splitIndex = numericAndUnitString.LastIndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' });
 
-            var lidxa = numericAndUnitString.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' });
+            var firstDigitIndex = numericAndUnitString.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' });
             // The number must start at the first character, or after a leading '-', '.' or "-.".
             // Otherwise the whole text is treated as unit text and ParseParts rejects it, so "+5"
             // and "V5" fail.
-            if( lidxa == 1 )
+            if( firstDigitIndex == 1 )
             {
                 if (!numericAndUnitString.StartsWith("-") && !numericAndUnitString.StartsWith("."))
                     splitIndex = -1;
             }
-            else if (lidxa == 2)
+            else if (firstDigitIndex == 2)
             {
                 if(!numericAndUnitString.StartsWith("-."))
                     splitIndex = -1;
             }
-            else if (lidxa > 2)
+            else if (firstDigitIndex > 2)
             {
                 splitIndex = -1;
             }
