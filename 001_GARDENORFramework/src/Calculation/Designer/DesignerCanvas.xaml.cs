@@ -28,7 +28,7 @@ namespace GARDENOR.Framework.Calculation.Designer
         /// rubberband first, then input, then output.
         /// </summary>
         private ElementInputVM elementInputDragStart = null;
-        private ElementBaseVM elementDragStart = null;
+        private ElementBaseVM elementOutputDragStart = null;
 
         protected override void OnDrop(DragEventArgs e)
         {
@@ -44,12 +44,12 @@ namespace GARDENOR.Framework.Calculation.Designer
                 data = e.Data.GetData(typeof(ToolboxInitialInputVM));
             }
 
-            var toolboxElementVM = data as ToolboxItemVM;
+            var toolboxItemVM = data as ToolboxItemVM;
 
-            if (toolboxElementVM != null)
+            if (toolboxItemVM != null)
             {
                 Point position = e.GetPosition(this);
-                toolboxElementVM.CreateItemAtPosition(position);
+                toolboxItemVM.CreateItemAtPosition(position);
             }
         }
 
@@ -103,7 +103,7 @@ namespace GARDENOR.Framework.Calculation.Designer
             {
                 _RubberbandSelectionStartPoint = null;
                 elementInputDragStart = null;
-                elementDragStart = null;
+                elementOutputDragStart = null;
             }
 
             if (_RubberbandSelectionStartPoint.HasValue)
@@ -134,7 +134,7 @@ namespace GARDENOR.Framework.Calculation.Designer
                     dataContext.PotentialConnectionFromInputNodePathColor = elementInputDragStart.InputTypeColor;
                 }
             }
-            else if (elementDragStart != null)
+            else if (elementOutputDragStart != null)
             {
                 var dataContext = DataContext as PipelineDesignerVM;
                 if (dataContext != null)
@@ -142,15 +142,15 @@ namespace GARDENOR.Framework.Calculation.Designer
                     var mouseDragCurrentPoint = e.GetPosition(this);
                     // The cursor takes the input's place in the curve, so the curve bends as if it
                     // ends at an input node.
-                    dataContext.PotentialConnectionFromOutputNodePathGeometry = ElementInputVM.GeneratePathGeometry(mouseDragCurrentPoint, elementDragStart.OutputDropTargetLocation);
+                    dataContext.PotentialConnectionFromOutputNodePathGeometry = ElementInputVM.GeneratePathGeometry(mouseDragCurrentPoint, elementOutputDragStart.OutputDropTargetLocation);
 
-                    if (elementDragStart is ElementVM)
+                    if (elementOutputDragStart is ElementVM)
                     {
-                        dataContext.PotentialConnectionFromOutputNodePathColor = (elementDragStart as ElementVM).OutputTypeColor;
+                        dataContext.PotentialConnectionFromOutputNodePathColor = (elementOutputDragStart as ElementVM).OutputTypeColor;
                     }
-                    else if (elementDragStart is InitialInputVM)
+                    else if (elementOutputDragStart is InitialInputVM)
                     {
-                        dataContext.PotentialConnectionFromOutputNodePathColor = (elementDragStart as InitialInputVM).OutputTypeColor;
+                        dataContext.PotentialConnectionFromOutputNodePathColor = (elementOutputDragStart as InitialInputVM).OutputTypeColor;
                     }
                     else
                     {
@@ -169,7 +169,7 @@ namespace GARDENOR.Framework.Calculation.Designer
             // The connector handlers have already seen this release, so both drag starts end
             // here.
             elementInputDragStart = null;
-            elementDragStart = null;
+            elementOutputDragStart = null;
 
             var dataContext = DataContext as PipelineDesignerVM;
             if (dataContext != null)
@@ -197,19 +197,19 @@ namespace GARDENOR.Framework.Calculation.Designer
 
         internal void MouseLeftButtonDownOnOutputNodeConnector(ElementBaseVM elementBaseVM)
         {
-            elementDragStart = elementBaseVM;
+            elementOutputDragStart = elementBaseVM;
             this.Focus();
 
             var dataContext = DataContext as PipelineDesignerVM;
             if (dataContext != null)
             {
-                dataContext.HighlightValidInputNodes(this.elementDragStart);
+                dataContext.HighlightValidInputNodes(this.elementOutputDragStart);
             }
         }
 
         internal void MouseLeftButtonUpOnInputNodeConnector(ElementInputVM elementInputVM)
         {
-            if(elementDragStart != null)
+            if(elementOutputDragStart != null)
             {
                 // IsValidDropTarget was set by HighlightValidInputNodes when the drag began, so
                 // only inputs judged compatible are bound.
@@ -217,7 +217,7 @@ namespace GARDENOR.Framework.Calculation.Designer
                 {
                     // Binding an input stores the output's binding name, and the input view model
                     // then redraws its curve.
-                    elementInputVM.Binding = elementDragStart.OutputBinding;
+                    elementInputVM.Binding = elementOutputDragStart.OutputBinding;
                 }
             }
 

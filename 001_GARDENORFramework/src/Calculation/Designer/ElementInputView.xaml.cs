@@ -68,11 +68,11 @@ namespace GARDENOR.Framework.Calculation.Designer
         {
             base.OnMouseLeftButtonDown(e);
 
-            DependencyObject elementView = this;
-            while (elementView != null && !(elementView is DesignerCanvas))
-                elementView = VisualTreeHelper.GetParent(elementView);
+            DependencyObject ancestor = this;
+            while (ancestor != null && !(ancestor is DesignerCanvas))
+                ancestor = VisualTreeHelper.GetParent(ancestor);
 
-            var designerCanvas = elementView as DesignerCanvas;
+            var designerCanvas = ancestor as DesignerCanvas;
             if (designerCanvas != null)
             {
                 designerCanvas.MouseLeftButtonDownOnInputNodeConnector(this.DataContext as ElementInputVM);
@@ -87,11 +87,11 @@ namespace GARDENOR.Framework.Calculation.Designer
             // Left unhandled so the canvas also sees the release and clears the preview curve.
             base.OnMouseLeftButtonUp(e);
 
-            DependencyObject elementView = this;
-            while (elementView != null && !(elementView is DesignerCanvas))
-                elementView = VisualTreeHelper.GetParent(elementView);
+            DependencyObject ancestor = this;
+            while (ancestor != null && !(ancestor is DesignerCanvas))
+                ancestor = VisualTreeHelper.GetParent(ancestor);
 
-            var designerCanvas = elementView as DesignerCanvas;
+            var designerCanvas = ancestor as DesignerCanvas;
             if (designerCanvas != null)
             {
                 designerCanvas.MouseLeftButtonUpOnInputNodeConnector(this.DataContext as ElementInputVM);

@@ -67,11 +67,11 @@ namespace GARDENOR.Framework.Calculation.Designer
             // DesignerCanvas, the click is ignored but still marked handled.
             base.OnMouseLeftButtonDown(e);
 
-            DependencyObject elementView = this;
-            while (elementView != null && !(elementView is DesignerCanvas))
-                elementView = VisualTreeHelper.GetParent(elementView);
+            DependencyObject ancestor = this;
+            while (ancestor != null && !(ancestor is DesignerCanvas))
+                ancestor = VisualTreeHelper.GetParent(ancestor);
 
-            var designerCanvas = elementView as DesignerCanvas;
+            var designerCanvas = ancestor as DesignerCanvas;
             if (designerCanvas != null)
             {
                 designerCanvas.MouseLeftButtonDownOnOutputNodeConnector(this.DataContext as ElementBaseVM);
@@ -88,11 +88,11 @@ namespace GARDENOR.Framework.Calculation.Designer
             // clears the preview curve and highlights.
             base.OnMouseLeftButtonUp(e);
 
-            DependencyObject elementView = this;
-            while (elementView != null && !(elementView is DesignerCanvas))
-                elementView = VisualTreeHelper.GetParent(elementView);
+            DependencyObject ancestor = this;
+            while (ancestor != null && !(ancestor is DesignerCanvas))
+                ancestor = VisualTreeHelper.GetParent(ancestor);
 
-            var designerCanvas = elementView as DesignerCanvas;
+            var designerCanvas = ancestor as DesignerCanvas;
             if (designerCanvas != null)
             {
                 designerCanvas.MouseLeftButtonUpOnOutputNodeConnector(this.DataContext as ElementBaseVM);

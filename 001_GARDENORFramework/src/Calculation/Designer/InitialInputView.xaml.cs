@@ -60,11 +60,11 @@ namespace GARDENOR.Framework.Calculation.Designer
         {
             base.OnMouseLeftButtonDown(e);
 
-            DependencyObject elementView = this;
-            while (elementView != null && !(elementView is DesignerCanvas))
-                elementView = VisualTreeHelper.GetParent(elementView);
+            DependencyObject ancestor = this;
+            while (ancestor != null && !(ancestor is DesignerCanvas))
+                ancestor = VisualTreeHelper.GetParent(ancestor);
 
-            var designerCanvas = elementView as DesignerCanvas;
+            var designerCanvas = ancestor as DesignerCanvas;
             if (designerCanvas != null)
             {
                 designerCanvas.MouseLeftButtonDownOnOutputNodeConnector(this.DataContext as ElementBaseVM);
@@ -81,11 +81,11 @@ namespace GARDENOR.Framework.Calculation.Designer
             // highlights and preview curves.
             base.OnMouseLeftButtonUp(e);
 
-            DependencyObject elementView = this;
-            while (elementView != null && !(elementView is DesignerCanvas))
-                elementView = VisualTreeHelper.GetParent(elementView);
+            DependencyObject ancestor = this;
+            while (ancestor != null && !(ancestor is DesignerCanvas))
+                ancestor = VisualTreeHelper.GetParent(ancestor);
 
-            var designerCanvas = elementView as DesignerCanvas;
+            var designerCanvas = ancestor as DesignerCanvas;
             if (designerCanvas != null)
             {
                 designerCanvas.MouseLeftButtonUpOnOutputNodeConnector(this.DataContext as ElementBaseVM);
