@@ -402,13 +402,13 @@ namespace GARDENOR.Framework.Calculation.View
 
                             // Need to transform the x1, x1, y1 and y2 values by the marker rotation.
                             var rotation = markerAnnotation.MarkerRotation * -1;
-                            var leftLineXValues = new Tuple<double, double>(x1, y1).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
-                            var rightLineXValues = new Tuple<double, double>(x2, y2).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
+                            var leftLineEnd = new Tuple<double, double>(x1, y1).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
+                            var rightLineEnd = new Tuple<double, double>(x2, y2).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
 
-                            line.X1 = leftLineXValues.Item1;
-                            line.X2 = rightLineXValues.Item1;
-                            line.Y1 = leftLineXValues.Item2;
-                            line.Y2 = rightLineXValues.Item2;
+                            line.X1 = leftLineEnd.Item1;
+                            line.X2 = rightLineEnd.Item1;
+                            line.Y1 = leftLineEnd.Item2;
+                            line.Y2 = rightLineEnd.Item2;
                         }
                         else
                         {

@@ -63,11 +63,11 @@ namespace GARDENOR.Framework.Calculation.View
             axisExtentsManager.ResetExtents();
             annotationManager.HandleNewDataAvailable(annotationData);
 
-            foreach (var outputLocalClosureHackWorkaround in visibleOutputDataKVPs)
+            foreach (var visibleOutputDataKVP in visibleOutputDataKVPs)
             {
-                var outputName = outputLocalClosureHackWorkaround.Key;
-                var seriesLabel = outputLocalClosureHackWorkaround.Value.DisplayName;
-                object latestData = outputLocalClosureHackWorkaround.Value.GetLatestData();
+                var outputName = visibleOutputDataKVP.Key;
+                var seriesLabel = visibleOutputDataKVP.Value.DisplayName;
+                object latestData = visibleOutputDataKVP.Value.GetLatestData();
                 // First throws if no output parameter has this name, so every visible output must
                 // have a matching entry in Outputs.
                 var output = dataContext.BucketParameters.Outputs.First(o => o.Name == outputName);

@@ -74,9 +74,9 @@ namespace GARDENOR.Framework.Calculation.View
             // cleared before the resync, including series of outputs that are now hidden.
             if (newResultCollectionID != currentResultCollectionID)
             {
-                foreach (var kvp in _OutputSeriesKVPs.Values)
+                foreach (var managers in _OutputSeriesKVPs.Values)
                 {
-                    kvp.Item1.ClearSeries();
+                    managers.Item1.ClearSeries();
                 }
             }
             foreach (KeyValuePair<string, BucketOutputData> output in visibleOutputKVPs)
