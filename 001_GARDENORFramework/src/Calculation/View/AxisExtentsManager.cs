@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using GARDENOR.Math.DataTypes;
-using Infragistics.Controls.Charts;
 using GARDENOR.Framework.Extensions;
 using log4net;
 
