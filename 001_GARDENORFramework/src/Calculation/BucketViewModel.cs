@@ -314,8 +314,6 @@ namespace GARDENOR.Framework.Calculation
                     }
                 }
 
-                // needSecondaryAxis is computed here but is not read afterwards.
-                var needSecondaryAxis = unorderedData.Any(odts => odts.Value.Item2.XAxisRank == AxisRank.Primary) && unorderedData.Any(odts => odts.Value.Item2.XAxisRank == AxisRank.Secondary);
                 foreach (var odts in unorderedData)
                 {
                     var bucketOutputData = odts.Value.Item1;

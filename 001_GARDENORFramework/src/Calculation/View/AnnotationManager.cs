@@ -350,10 +350,6 @@ namespace GARDENOR.Framework.Calculation.View
 
                         if (!double.IsInfinity(viewportRect.Height) && !double.IsInfinity(viewportRect.Width))
                         {
-                            var yAxisMarkerLineOffset = markerAnnotation.MarkerRadius;
-                            var xAxisMarkerLineOffset = markerAnnotation.MarkerShape == MarkerShape.LineThroughMarker
-                                                            ? markerAnnotation.MarkerRadius
-                                                            : 0;
                             var x1 = 0.0;
                             var x2 = 0.0;
                             var y1 = yOffset;
@@ -712,8 +708,6 @@ namespace GARDENOR.Framework.Calculation.View
         /// </summary>
         private void GenerateAxisLines()
         {
-            SolidColorBrush axisLinesBrush = new SolidColorBrush(System.Windows.Media.Colors.Black);
-
             this.yAxes = new Dictionary<Annotation, UIElement>();
 
             // These vertical lines sit at X = 0 on each X axis rank, so they act as Y axes. There
