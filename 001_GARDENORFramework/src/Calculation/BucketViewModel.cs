@@ -314,11 +314,9 @@ namespace GARDENOR.Framework.Calculation
                     }
                 }
 
-                // needSecondaryAxis is computed here but is not read afterwards.
-                var needSecondaryAxis = unorderedData.Any(odts => odts.Value.Item2.XAxisRank == AxisRank.Primary) && unorderedData.Any(odts => odts.Value.Item2.XAxisRank == AxisRank.Secondary);
                 foreach (var odts in unorderedData)
                 {
-                    var outputData2 = odts.Value.Item1;
+                    var bucketOutputData = odts.Value.Item1;
                     var outputParameters = odts.Value.Item2;
 
                     if (isWaveform)
@@ -327,9 +325,9 @@ namespace GARDENOR.Framework.Calculation
                         {
                             // The Y axis title is taken from the first history entry of each
                             // output. With several outputs, the last one processed sets the title.
-                            var yAxis = outputData2.DataHistory.First().Value as Waveform;
+                            var firstWaveform = bucketOutputData.DataHistory.First().Value as Waveform;
                             var axis = (Microsoft.Office.Interop.Excel.Axis)chart.Axes(Microsoft.Office.Interop.Excel.XlAxisType.xlValue, Microsoft.Office.Interop.Excel.XlAxisGroup.xlPrimary);
-                            axis.AxisTitle.Text = yAxis.Item2AxisType == AxisType.Voltage ? "Voltage" : "Current";
+                            axis.AxisTitle.Text = firstWaveform.Item2AxisType == AxisType.Voltage ? "Voltage" : "Current";
                         }
                     }
 
@@ -339,7 +337,7 @@ namespace GARDENOR.Framework.Calculation
                     if (bucketParameters.BucketParametersType == BucketParametersType.DataPointHistory)
                     {
                         var dataPoints = new List<Tuple<double, double>>();
-                        foreach (var eventNumberDataPair in outputData2.DataHistory)
+                        foreach (var eventNumberDataPair in bucketOutputData.DataHistory)
                         {
                             var dataPoint = (DataPoint)eventNumberDataPair.Value;
                             dataPoints.Add(new Tuple<double, double>(dataPoint.X, dataPoint.Y));
@@ -350,7 +348,7 @@ namespace GARDENOR.Framework.Calculation
                     }
                     else
                     {
-                        foreach (var eventNumberDataPair in outputData2.DataHistory)
+                        foreach (var eventNumberDataPair in bucketOutputData.DataHistory)
                         {
                             ExcelExtensions.SetValueForCell(outputParameters.NameAbbreviated, 0, column, dataWorksheet);
                             column = WriteExcelDataPointsAndAddSeries(outputParameters, eventNumberDataPair.Key, eventNumberDataPair.Value, column, dataWorksheet, chart, workbook);
@@ -555,8 +553,7 @@ namespace GARDENOR.Framework.Calculation
         /// </summary>
         public BitmapSource SaveAsBitmapSource()
         {
-            var bitmap = CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock) : null;
-            return bitmap;
+            return CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock) : null;
         }
 
         public BitmapSource SaveAsBitmapSource(double width, double height)
@@ -566,8 +563,7 @@ namespace GARDENOR.Framework.Calculation
             width = System.Math.Max(width, 100);
             height = System.Math.Max(height, 100);
 
-            var bitmap = CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock, width, height) : null;
-            return bitmap;
+            return CorrespondingXamDock != null ? SaveAsBitmapSource(CorrespondingXamDock, width, height) : null;
         }
 
         private static BitmapSource SaveAsBitmapSource(XamDock dock)

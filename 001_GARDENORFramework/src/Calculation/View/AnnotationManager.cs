@@ -350,10 +350,6 @@ namespace GARDENOR.Framework.Calculation.View
 
                         if (!double.IsInfinity(viewportRect.Height) && !double.IsInfinity(viewportRect.Width))
                         {
-                            var yAxisMarkerLineOffset = markerAnnotation.MarkerRadius;
-                            var xAxisMarkerLineOffset = markerAnnotation.MarkerShape == MarkerShape.LineThroughMarker
-                                                            ? markerAnnotation.MarkerRadius
-                                                            : 0;
                             var x1 = 0.0;
                             var x2 = 0.0;
                             var y1 = yOffset;
@@ -402,13 +398,13 @@ namespace GARDENOR.Framework.Calculation.View
 
                             // Need to transform the x1, x1, y1 and y2 values by the marker rotation.
                             var rotation = markerAnnotation.MarkerRotation * -1;
-                            var leftLineXValues = new Tuple<double, double>(x1, y1).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
-                            var rightLineXValues = new Tuple<double, double>(x2, y2).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
+                            var leftLineEnd = new Tuple<double, double>(x1, y1).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
+                            var rightLineEnd = new Tuple<double, double>(x2, y2).RotatePointAroundPoint(new Tuple<double, double>(xOffset, yOffset), rotation);
 
-                            line.X1 = leftLineXValues.Item1;
-                            line.X2 = rightLineXValues.Item1;
-                            line.Y1 = leftLineXValues.Item2;
-                            line.Y2 = rightLineXValues.Item2;
+                            line.X1 = leftLineEnd.Item1;
+                            line.X2 = rightLineEnd.Item1;
+                            line.Y1 = leftLineEnd.Item2;
+                            line.Y2 = rightLineEnd.Item2;
                         }
                         else
                         {
@@ -697,14 +693,12 @@ namespace GARDENOR.Framework.Calculation.View
                     // maxToTest is paired with pixel 0 (top) and minToTest with the viewport
                     // height (bottom), so larger values sit higher. In the 50..100 example with a
                     // height of 300, the value 75 maps to 150.
-                    double value = DoubleRangeExtensions.EquivalentValueInNewRange(
+                    return DoubleRangeExtensions.EquivalentValueInNewRange(
                         yValue,
                         maxToTest,
                         minToTest,
                         0,
                         sizeInPixels.Height);
-
-                    return value;
                 }
             }
         }
@@ -714,8 +708,6 @@ namespace GARDENOR.Framework.Calculation.View
         /// </summary>
         private void GenerateAxisLines()
         {
-            SolidColorBrush axisLinesBrush = new SolidColorBrush(System.Windows.Media.Colors.Black);
-
             this.yAxes = new Dictionary<Annotation, UIElement>();
 
             // These vertical lines sit at X = 0 on each X axis rank, so they act as Y axes. There

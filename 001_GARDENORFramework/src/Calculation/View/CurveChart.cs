@@ -38,7 +38,7 @@ namespace GARDENOR.Framework.Calculation.View
             }
 
 
-            var visibleOutputDataKVPs = dataContext.OutputData.Where(bop => { var kvp = bop; return kvp.Value.IsVisible; }).ToList();
+            var visibleOutputDataKVPs = dataContext.OutputData.Where(bop => bop.Value.IsVisible).ToList();
 
 
             // With persistence allowed and nothing visible, the method returns before the extents
@@ -63,11 +63,11 @@ namespace GARDENOR.Framework.Calculation.View
             axisExtentsManager.ResetExtents();
             annotationManager.HandleNewDataAvailable(annotationData);
 
-            foreach (var outputLocalClosureHackWorkaround in visibleOutputDataKVPs)
+            foreach (var visibleOutputDataKVP in visibleOutputDataKVPs)
             {
-                var outputName = outputLocalClosureHackWorkaround.Key;
-                var seriesLabel = outputLocalClosureHackWorkaround.Value.DisplayName;
-                object latestData = outputLocalClosureHackWorkaround.Value.GetLatestData();
+                var outputName = visibleOutputDataKVP.Key;
+                var seriesLabel = visibleOutputDataKVP.Value.DisplayName;
+                object latestData = visibleOutputDataKVP.Value.GetLatestData();
                 // First throws if no output parameter has this name, so every visible output must
                 // have a matching entry in Outputs.
                 var output = dataContext.BucketParameters.Outputs.First(o => o.Name == outputName);
@@ -231,9 +231,8 @@ namespace GARDENOR.Framework.Calculation.View
         {
             try
             {
-                // The cast goes through object because EventArgs cannot be cast straight to
-                // DataPointClickedEventArgs. If the cast fails, the catch below only logs it.
-                DataPointClickedEventArgs dpcea = (DataPointClickedEventArgs)(object)ea;
+                // If the cast fails, the catch below only logs it.
+                DataPointClickedEventArgs dpcea = (DataPointClickedEventArgs)ea;
 
                 // The output is found by matching the series instance, so the clicked series must
                 // still be in _OutputSeriesKVPs.
@@ -241,7 +240,7 @@ namespace GARDENOR.Framework.Calculation.View
 
                 if (dataContext.BucketParameters.BucketParametersType == BucketParametersType.DataPointHistory)
                 {
-                    IDictionary<int, object> dataHistory = dataContext.OutputData[outputName].DataHistory; ;
+                    IDictionary<int, object> dataHistory = dataContext.OutputData[outputName].DataHistory;
 
                     // Points are matched by exact double equality on X and Y. If several history
                     // entries share a point, the first one's key is used.

@@ -209,7 +209,7 @@ namespace GARDENOR.Framework.Calculation.View
                         initialSeries = outputSeries;
                         // The initial result is drawn opaque green and four times thicker, and is
                         // left out of the order-based recolouring later.
-                        initialSeries.Brush = new SolidColorBrush(Color.FromArgb((byte)255, (byte)0, (byte)255, (byte)0));
+                        initialSeries.Brush = new SolidColorBrush(Color.FromArgb(255, 0, 255, 0));
                         outputSeries.Thickness = 8.0;
                     }
                     else
@@ -325,8 +325,7 @@ namespace GARDENOR.Framework.Calculation.View
                 var dpcea = (DataPointClickedEventArgs)ea;
                 // The clicked series is found by reference, since the cursor manager reports the
                 // series object, not its name.
-                var kvps = _OutputSeriesKVPs.First(okvp => object.ReferenceEquals(okvp.Value, dpcea.Series));
-                var outputName = kvps.Key;
+                var outputName = _OutputSeriesKVPs.First(okvp => object.ReferenceEquals(okvp.Value, dpcea.Series)).Key;
                 if (dataContext.BucketParameters.BucketParametersType == BucketParametersType.WaveformHistory ||
                     dataContext.BucketParameters.BucketParametersType == BucketParametersType.CurveHistory)
                 {
