@@ -7,6 +7,11 @@ namespace WaveAppraise.Tests.Updates
     using GARDENOR.WaveAppraise.Updates;
     using Xunit;
 
+    /// <summary>
+    /// Writing the test host's config file runs alone: other tests read that file (XmlSerializer, for one) and fail on a half-written file.
+    /// </summary>
+    [CollectionDefinition(nameof(UpdateExtensionsTests), DisableParallelization = true)]
+    [Collection(nameof(UpdateExtensionsTests))]
     public class UpdateExtensionsTests
     {
         /// <summary>
